@@ -12,6 +12,7 @@ public class IRDSCarCamera : MonoBehaviour {
 	public Transform secondaryTarget;
 	public bool roadCamera;
 	public GUIText infoText;
+	public static bool selectVar; // while true, IRDSStatistics leaves the HUD as it is
 	
 	Transform startTarget;
 	int currentTargetIndex;
@@ -268,7 +269,7 @@ public class IRDSCarCamera : MonoBehaviour {
 		{
 			foreach (IRDSCarControllInput car in allTargets)
 			{
-				if (car.GetComponent<IRDSCarControllInput>().aB)
+				if (car.GetComponent<IRDSCarControllInput>().GetCarPilot())
 				{
 					startTarget = car.transform;
 					currentTargetIndex = index;
@@ -301,12 +302,12 @@ public class IRDSCarCamera : MonoBehaviour {
 		sInitialViewObject = new GameObject();
 		sInitialViewObject.AddComponent<Rigidbody>();
 		sInitialViewObject.rigidbody.useGravity = false;
-		if (IRDSWPManager.Gs != null)
+		if (IRDSWPManager.waypointsS != null)
 		{
-			sInitialViewObject.transform.position = IRDSWPManager.Gs[0].position;
+			sInitialViewObject.transform.position = IRDSWPManager.waypointsS[0].position;
 			target = sInitialViewObject.transform;
 			zeroOffset = Vector3.zero;
-			resultInitialView = Vector3.Slerp(zeroOffset, target.InverseTransformPoint(IRDSWPManager.Gs[currentWaypoint].position), Time.deltaTime) * 50f;
+			resultInitialView = Vector3.Slerp(zeroOffset, target.InverseTransformPoint(IRDSWPManager.waypointsS[currentWaypoint].position), Time.deltaTime) * 50f;
 			infoText.enabled = false;
 		}
 		if (!initialView)
@@ -318,12 +319,12 @@ public class IRDSCarCamera : MonoBehaviour {
 	// FixedUpdate ------------------------------------------------------------------------------------------------------
 	void FixedUpdate()
 	{
-		if (IRDSStatistics.GN != null && activateDampingSpeed)
+		if (IRDSStatistics.GetCurrentCar() != null && activateDampingSpeed)
 		{
 			// Multiplier runs from dampingSpeedMultiplierMin at rest to Max; the input is squared
 			// speed, so with min 5 and max 20 a car at 4 m/s gives (16-5)/20 = 0.55. Lerp clamps,
 			// so anything past 25 (m/s)^2 gives the full multiplier.
-			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.GN.GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
+			currentDampingSpeedMultiplier = Mathf.Lerp(dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.GetCurrentCar().GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
 		}
 		else
 		{
@@ -338,13 +339,13 @@ public class IRDSCarCamera : MonoBehaviour {
 		{
 			if (allTargets.Count > 0)
 			{
-				IRDSStatistics.fT = Time.time;
+				IRDSStatistics.startTimerTime = Time.time;
 				if (!startTarget)
 				{
 					startTarget = allTargets[0].transform;
 				}
 				target = startTarget;
-				IRDSStatistics.GN = target.GetComponent<IRDSCarControllerAI>();
+				IRDSStatistics.SetCurrentCar(target.GetComponent<IRDSCarControllerAI>());
 				targetAssigned = true;
 				if (levelSettings)
 				{
@@ -390,7 +391,7 @@ public class IRDSCarCamera : MonoBehaviour {
 				// looks at the car itself.
 				if (target == cameraPositions[currentTargetIndex, currentView].transform)
 				{
-					target = IRDSStatistics.GN.transform;
+					target = IRDSStatistics.GetCurrentCar().transform;
 				}
 				wasOnRoadMode = false;
 			}
@@ -579,14 +580,14 @@ public class IRDSCarCamera : MonoBehaviour {
 			distance = cameraPositions[currentTargetIndex, currentView].b;
 			rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
 			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
-			IRDSStatistics.GN = allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>();
+			IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 			if (!roadCamera)
 			{
 				target = cameraPositions[currentTargetIndex, currentView].transform;
 			}
 			else
 			{
-				target = IRDSStatistics.GN.transform;
+				target = IRDSStatistics.GetCurrentCar().transform;
 			}
 		}
 	}
@@ -615,14 +616,14 @@ public class IRDSCarCamera : MonoBehaviour {
 					distance = cameraPositions[currentTargetIndex, currentView].b;
 					rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
 					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
-					IRDSStatistics.GN = allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>();
+					IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 					if (!roadCamera)
 					{
 						target = cameraPositions[currentTargetIndex, currentView].transform;
 					}
 					else
 					{
-						target = IRDSStatistics.GN.transform;
+						target = IRDSStatistics.GetCurrentCar().transform;
 					}
 					return;
 				}
@@ -654,14 +655,14 @@ public class IRDSCarCamera : MonoBehaviour {
 					distance = cameraPositions[currentTargetIndex, currentView].b;
 					rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
 					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
-					IRDSStatistics.GN = allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>();
+					IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 					if (!roadCamera)
 					{
 						target = cameraPositions[currentTargetIndex, currentView].transform;
 					}
 					else
 					{
-						target = IRDSStatistics.GN.transform;
+						target = IRDSStatistics.GetCurrentCar().transform;
 					}
 					return;
 				}
@@ -742,17 +743,17 @@ public class IRDSCarCamera : MonoBehaviour {
 	// Initial race view ------------------------------------------------------------------------------------------------
 	public void initialRaceView()
 	{
-		// Any key ends the fly-through; the lap timer start fT is set at the same moment.
+		// Any key ends the fly-through; the countdown start startTimerTime is set at the same moment.
 		if (Input.anyKey)
 		{
 			initialView = false;
 			lastDelayTime = Time.time;
-			IRDSStatistics.fT = Time.time;
+			IRDSStatistics.startTimerTime = Time.time;
 		}
 		
-		if (IRDSWPManager.Gs != null)
+		if (IRDSWPManager.waypointsS != null)
 		{
-			sInitialView = IRDSWPManager.Gs[currentWaypoint].InverseTransformPoint(target.position);
+			sInitialView = IRDSWPManager.waypointsS[currentWaypoint].InverseTransformPoint(target.position);
 			// Steering toward the next waypoint happens only once the flying object is within 15
 			// units of the current one, then advances and wraps to the first waypoint after the
 			// last.
@@ -760,13 +761,13 @@ public class IRDSCarCamera : MonoBehaviour {
 			{
 				// Slerp step grows as the object nears the waypoint (100 / distance), so at 10
 				// units it is 10 × deltaTime.
-				resultInitialView = Vector3.Slerp(zeroOffset, target.InverseTransformPoint(IRDSWPManager.Gs[currentWaypoint].position), 100f / sInitialView.magnitude * Time.deltaTime) * initialViewSpeed;
+				resultInitialView = Vector3.Slerp(zeroOffset, target.InverseTransformPoint(IRDSWPManager.waypointsS[currentWaypoint].position), 100f / sInitialView.magnitude * Time.deltaTime) * initialViewSpeed;
 				// Extra upward speed of initialViewSpeed / 5 keeps the flying object climbing
 				// slightly, e.g. 10 at speed 50.
 				target.rigidbody.velocity = target.TransformDirection(new Vector3(resultInitialView.x, resultInitialView.y + initialViewSpeed / 5f, resultInitialView.z));
-				target.LookAt(IRDSWPManager.Gs[currentWaypoint].position);
+				target.LookAt(IRDSWPManager.waypointsS[currentWaypoint].position);
 				currentWaypoint++;
-				if (currentWaypoint >= IRDSWPManager.Gs.Count)
+				if (currentWaypoint >= IRDSWPManager.waypointsS.Count)
 				{
 					currentWaypoint = 0;
 				}

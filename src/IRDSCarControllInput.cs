@@ -36,6 +36,7 @@ public class IRDSCarControllInput : MonoBehaviour {
     public bool startEngine;
     public float lastEngineStart = -100f; 
     public float topSpeedLimit = 100f;
+    public float maxAngleForGrip = 10f; //slip angle, in degrees, that the player controls counter-steer against
     public bool mobile;
     [Header("iRDS Sounds")]
     [HideInInspector]
@@ -167,11 +168,11 @@ public class IRDSCarControllInput : MonoBehaviour {
     }
     public float GetMaxRpms()
     {
-        return drivetrain.maxRpm;
+        return drivetrain.maxRPM;
     }
     public float GetRpms()
     {
-        return drivetrain.rpms;
+        return drivetrain.RPM;
     }
     public float GetLastShiftTime()
     {
@@ -297,13 +298,13 @@ public class IRDSCarControllInput : MonoBehaviour {
             int fWheels = 0, rWheels = 0;
             foreach (IRDSWheel wheel in allWheels)
             {
-                if (wheel.localTag == "FR" || wheel.localTag == "FL")
+                if (wheel.wheelPosition == "FR" || wheel.wheelPosition == "FL")
                 {
                     sumFront = Mathf.Abs(gravityCenter.InverseTransformPoint(wheel.transform.position).z);
                     fWheels++;
                 }
 
-                if (wheel.localTag == "RR" || wheel.localTag == "RL")
+                if (wheel.wheelPosition == "RR" || wheel.wheelPosition == "RL")
                 {
                     sumRear = Mathf.Abs(gravityCenter.InverseTransformPoint(wheel.transform.position).z);
                     rWheels++;
@@ -319,7 +320,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 
             foreach (IRDSWheel wheel in allWheels)
             {
-                if (wheel.localTag == "FR" || wheel.localTag == "FL")
+                if (wheel.wheelPosition == "FR" || wheel.wheelPosition == "FL")
                 {
                     // Front wheels take the rear distance share, so the axle nearer the centre of
                     // gravity carries more load. Example: front 1.0 m, rear 1.5 m gives front 0.6
@@ -327,7 +328,7 @@ public class IRDSCarControllInput : MonoBehaviour {
                     wheel.massFraction = sumRear / fWheels;
                 }
 
-                if (wheel.localTag == "RR" || wheel.localTag == "RL")
+                if (wheel.wheelPosition == "RR" || wheel.wheelPosition == "RL")
                 {
                     // If no wheel is tagged front or rear, the count is zero and this division
                     // gives infinity or NaN.
@@ -407,7 +408,7 @@ public class IRDSCarControllInput : MonoBehaviour {
             // wheel circumference, times 60/1000. Example: 7000 rpm, final drive 3.5, top gear 0.8
             // gives 2500 wheel rpm; at 0.33 m radius that is about 311 km/h. Only allWheels[0] is
             // used, so the first wheel sets it for the whole car.
-            topSpeed = drivetrain.maxRpm / (drivetrain.finalDriveRatio * drivetrain.gearRatios[drivetrain.gearRatios.Length - 1]) * allWheels[0].baseRadius * 2 * Mathf.PI * 60 / 1000;
+            topSpeed = drivetrain.maxRPM / (drivetrain.finalDriveRatio * drivetrain.gearRatioA[drivetrain.gearRatioA.Length - 1]) * allWheels[0].wheelRadius * 2 * Mathf.PI * 60 / 1000;
             }
             else if (topSpeed == 0)
             {
@@ -482,7 +483,7 @@ public class IRDSCarControllInput : MonoBehaviour {
                 // shifts from gear 0 or past the last ratio, and waits ShiftSpeed since the last
                 // shift so gears don't chain in one step.
                 if (carSpeed >= drivetrain.gearSpeed[drivetrain.gear] * 0.99f * drivetrain.shiftUpRpmPercent
-                && drivetrain.gear != 0 && drivetrain.gear < drivetrain.gearRatios.Length - 1
+                && drivetrain.gear != 0 && drivetrain.gear < drivetrain.gearRatioA.Length - 1
                 && Time.time - drivetrain.lastTimeShifted > drivetrain.ShiftSpeed)
                 { //Automatic Gearbox
                     shiftUp();
@@ -522,7 +523,7 @@ public class IRDSCarControllInput : MonoBehaviour {
             if (isTopSpeedLimited && carSpeed > topSpeedLimit) {
                 throttleInput = 0;
             }
-            drivetrain.throttle = Mathf.Clamp01(throttleInput);
+            drivetrain.throttlePos = Mathf.Clamp01(throttleInput);
             drivetrain.useNitro = activateNitro;
             if (!drivetrain.automaticClucth)
             {
@@ -548,11 +549,11 @@ public class IRDSCarControllInput : MonoBehaviour {
             for (int i = 0; i < allWheels.Length; i++)
             {
                 allWheels[i].brakeInput = innerBrakeInput;
-                allWheels[i].handbrakeInput = innerBrakeInput2;
+                allWheels[i].handBrakeInput = innerBrakeInput2;
                 allWheels[i].steerInput = Mathf.Clamp(clampedSteer, -1, 1);
                 // slipVelo is never reset, so it keeps growing across frames before the divide
                 // below.
-                slipVelo += allWheels[i].wheelSlipVelocity;
+                slipVelo += allWheels[i].slipVelo;
                 // Only a materialFriction of exactly 1 counts as on the track. Other surfaces
                 // leave the wheel off-track and it can't trigger skid sound.
                 if (allWheels[i].materialFriction == 1)
@@ -561,7 +562,7 @@ public class IRDSCarControllInput : MonoBehaviour {
                 }
                 // Skid needs |slip velocity| * 0.07 - 0.3 > 0.2, which means more than about 7.14
                 // slip velocity.
-                angle = Mathf.Abs(allWheels[i].wheelSlipVelocity) * 0.07f - 0.3f;
+                angle = Mathf.Abs(allWheels[i].slipVelo) * 0.07f - 0.3f;
                 if (onGroundArray[iTer])
                 {
                     onTrack = true;
@@ -572,7 +573,7 @@ public class IRDSCarControllInput : MonoBehaviour {
                 }
                 // A single wheel with zero ertisForce marks the whole car as airborne, so steer
                 // help is skipped next frame.
-                if (allWheels[i].ertisForce == 0)
+                if (allWheels[i].GetNormalForce() == 0)
                 {
                     //onGround is here to properly check whenever or not 
                     //wheels touch ground (just useful for air control)
@@ -617,20 +618,20 @@ public class IRDSCarControllInput : MonoBehaviour {
 
             if (IRDSWheelX < 0 && IRDSWheelZ > 0)
             {
-                allWheels[i].localTag = "FL";
+                allWheels[i].wheelPosition = "FL";
             }
             else if (IRDSWheelX > 0 && IRDSWheelZ > 0)
             {
-                allWheels[i].localTag = "FR";
+                allWheels[i].wheelPosition = "FR";
             }
             else if (IRDSWheelX < 0 && IRDSWheelZ < 0)
             {
-                allWheels[i].localTag = "RL";
+                allWheels[i].wheelPosition = "RL";
                 backLeftWheel = i;
             }
             else if (IRDSWheelX > 0 && IRDSWheelZ < 0)
             {
-                allWheels[i].localTag = "RR";
+                allWheels[i].wheelPosition = "RR";
                 backRightWheel = i;
             }
             i++;
@@ -656,13 +657,13 @@ public class IRDSCarControllInput : MonoBehaviour {
             {
                 // Brake input is capped at 2000 over max handbrake torque. Example: 4000 Nm limits
                 // it to 0.5. A torque of zero makes the cap infinite.
-                allWheels[backRightWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backRightWheel].maxHandbrakeTorque);
+                allWheels[backRightWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backRightWheel].handBrakeFrictionTorque);
                 escTriggered = true;
             }
 
             if (slipAngle < -3)
             {
-                allWheels[backLeftWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backLeftWheel].maxHandbrakeTorque);
+                allWheels[backLeftWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backLeftWheel].handBrakeFrictionTorque);
                 escTriggered = true;
             }
 
@@ -689,8 +690,8 @@ public class IRDSCarControllInput : MonoBehaviour {
           
             wheelsSlip = 0;
             float biggestSlip = float.MinValue;
-            for (int i = 0; i < drivetrain.finalWheels.Length; i++) {
-                wheelsSlip = Mathf.Max(Mathf.Abs(drivetrain.finalWheels[i].wheelSlipCoeff / drivetrain.finalWheels[i].originalRadius), Mathf.Abs(drivetrain.finalWheels[i].longitundialSlip / drivetrain.finalWheels[i].radius));
+            for (int i = 0; i < drivetrain.tyres.Length; i++) {
+                wheelsSlip = Mathf.Max(Mathf.Abs(drivetrain.tyres[i].slipRatio / drivetrain.tyres[i].maxSlipRatio), Mathf.Abs(drivetrain.tyres[i].slipAngle / drivetrain.tyres[i].maxSlipAngle));
                 if (wheelsSlip > biggestSlip) {
                     biggestSlip = wheelsSlip;
                 }
@@ -721,7 +722,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 
             //SteerHelp
             if (allWheels[i].wheelRadius != 0) {
-                factorSteerHelp += allWheels[i].longitundialSlip / allWheels[i].radius;
+                factorSteerHelp += allWheels[i].slipAngle / allWheels[i].maxSlipAngle;
 				playerSteerHelpWheelsCount++;
             }
             //End SteerHelp
@@ -732,7 +733,7 @@ public class IRDSCarControllInput : MonoBehaviour {
                 // Same slip threshold as traction control. With 0.45, ABS releases the brake when
                 // slip goes above about 1.82 while faster than 6. The release lasts only this
                 // frame, since input is set again from outside.
-                float localFactorAbs = Mathf.Abs(allWheels[i].wheelSlipCoeff / allWheels[i].originalRadius ) * (1 - internalAbswheel);
+                float localFactorAbs = Mathf.Abs(allWheels[i].slipRatio / allWheels[i].maxSlipRatio ) * (1 - internalAbswheel);
                 if ( localFactorAbs > 1 && carSpeed > 6 && innerBrakeInput > 0) {        
                     absTriggered = true;
                     innerBrakeInput = 0;

@@ -331,7 +331,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 	    {
 	        // Top speed per gear at maxRPM in km/h-like units, from wheel size, gear and final
 	        // drive; needs at least one tyre assigned.
-	        gearSpeed[i] = maxRPM/(finalDriveRatio * gearRatioA[i]) * tyres[0].WheelDia * 2*Mathf.PI * 60/1000 /3.6f ;
+	        gearSpeed[i] = maxRPM/(finalDriveRatio * gearRatioA[i]) * tyres[0].wheelRadius * 2*Mathf.PI * 60/1000 /3.6f ;
 	    }
 
 	    rigidbod = rigidbody;
@@ -460,9 +460,9 @@ public class IRDSDrivetrain : MonoBehaviour {
                 engineAngularVelocity += num * Time.deltaTime;
 	            for (i = 0; i < tyres.Length; i++){
 	                // With the clutch in, the engine adds no inertia or torque to the tyres.
-	                tyres[i].tyreInertia = 0f;
-	                tyres[i].tyreDifferencePower = 0f;
-	                tyres[i].tyreBreakingPower = 0f;
+	                tyres[i].additionalInertia = 0f;
+	                tyres[i].extraBrakeTorque = 0f;
+	                tyres[i].driveTorque = 0f;
 	            }
 
 	            torqueDirection = -engineForwardOrientation * engineTorque;
@@ -497,7 +497,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 	            }
 	            for (i = 0; i < tyres.Length; i++)
 	            {
-                    wheelRotationSpeed += tyres[i].tyreRotationSpeed * inverseTyres;
+                    wheelRotationSpeed += tyres[i].angularVelocity * inverseTyres;
 	            }
 
 	            //engage and calc power applyed to wheels outta tyre inertias
@@ -505,14 +505,14 @@ public class IRDSDrivetrain : MonoBehaviour {
 	            {
 	                // Locking term: a tyre slower than the average of the driven tyres gets extra
 	                // torque, scaled by the lock coefficient of 0 to 100.
-	                float C5 = (wheelRotationSpeed - tyres[i].tyreRotationSpeed) * differentialLockCoefficient;
+	                float C5 = (wheelRotationSpeed - tyres[i].angularVelocity) * differentialLockCoefficient;
 	                // Engine inertia and friction are split evenly across the driven tyres and
 	                // scaled by clutch engagement.
-	                tyres[i].tyreInertia = engineClucthedIn * inverseTyres * C4;
-	                tyres[i].tyreDifferencePower = engineFriction * Mathf.Abs(rIG) * inverseTyres * C4;
+	                tyres[i].additionalInertia = engineClucthedIn * inverseTyres * C4;
+	                tyres[i].extraBrakeTorque = engineFriction * Mathf.Abs(rIG) * inverseTyres * C4;
 	                //clutch pressed or not
-                    tyres[i].tyreBreakingPower = (engineTorque * rIG * inverseTyres + C5) * C4;
-	                wheelsAngularRotation += tyres[i].engineClutchForceApplyed * inverseTyres;
+                    tyres[i].driveTorque = (engineTorque * rIG * inverseTyres + C5) * C4;
+	                wheelsAngularRotation += tyres[i].angularVelocity * inverseTyres;
 	            }
                 
 	            float num2=0;
@@ -724,12 +724,12 @@ public class IRDSDrivetrain : MonoBehaviour {
 	        return sirname;
 	    }
 
-	    foreach (IRDSWheel ws in wsa.tyreWheels){
+	    foreach (IRDSWheel ws in wsa.allWheels){
 	        //count the front and rear wheels
-            if (ws.WheelUse == "FR" || ws.WheelUse == "FL"){
+            if (ws.wheelPosition == "FR" || ws.wheelPosition == "FL"){
                 front ++;
 	        }
-            if (ws.WheelUse == "RR" || ws.WheelUse == "RL"){
+            if (ws.wheelPosition == "RR" || ws.wheelPosition == "RL"){
                 rear ++;
 	        }
 	    }
@@ -751,16 +751,16 @@ public class IRDSDrivetrain : MonoBehaviour {
 	    }
 	
 	    int epic =0;
-	    foreach (IRDSWheel wsatwo in wsa.tyreWheels){
+	    foreach (IRDSWheel wsatwo in wsa.allWheels){
 	        switch (pos){
 	        case 0:
-	            if (wsatwo.WheelUse == "FR" || wsatwo.WheelUse == "FL") {
+	            if (wsatwo.wheelPosition == "FR" || wsatwo.wheelPosition == "FL") {
 	                tyres[epic] = wsatwo;
 	    	   	   	epic +=1;
 	            }
 	            break;
 	        case 1:
-	            if (wsatwo.WheelUse == "RR" || wsatwo.WheelUse == "RL") {
+	            if (wsatwo.wheelPosition == "RR" || wsatwo.wheelPosition == "RL") {
 	                tyres[epic] = wsatwo;
 	                epic +=1;
 	            }
@@ -782,10 +782,10 @@ public class IRDSDrivetrain : MonoBehaviour {
 
 	    foreach (IRDSWheel config in tyres)
 	    {
-	        if (config.WheelUse == "FR" || config.WheelUse == "FL"){
+	        if (config.wheelPosition == "FR" || config.wheelPosition == "FL"){
 	            num ++;
 	        }
-	        if (config.WheelUse == "RR" || config.WheelUse == "RL"){
+	        if (config.wheelPosition == "RR" || config.wheelPosition == "RL"){
 	            num2 ++;
 	        }
 	    }

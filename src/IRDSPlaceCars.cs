@@ -216,13 +216,13 @@ public class IRDSPlaceCars : MonoBehaviour
 		// In lap races the statistics leg count is the number of laps. Last Man Standing instead
 		// counts the cars that can be eliminated.
 		if (levelSettings.raceModes != IRDSManager.RaceModes.Sprint && wayPointsScript.GR) {
-			stadistics.leg = levelSettings.laps;
+			stadistics.laps = levelSettings.laps;
 
 			if (levelSettings.raceModes == IRDSManager.RaceModes.LastManStanding) {
 				
 				bool copMode = levelSettings.activateCopMode && levelSettings.dontAddCops;
 				// Example: 5 AI, 2 uncounted cops and 1 other player give 5 - 2 + 1 = 4.
-				stadistics.leg = (levelSettings.numberOfAiCars - (copMode ? levelSettings.numberOfCops : 0)) + levelSettings.otherPlayers.Length;
+				stadistics.laps = (levelSettings.numberOfAiCars - (copMode ? levelSettings.numberOfCops : 0)) + levelSettings.otherPlayers.Length;
 			}
 		
 		} else {
@@ -235,7 +235,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			}
 			
 			speedManager.raceModes = levelSettings.raceModes;
-			stadistics.leg = 1;
+			stadistics.laps = 1;
 		
 		}
 
@@ -527,7 +527,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					IRDSCarControllInput playerInput = sleepingCopOL.GetComponent<IRDSCarControllInput> ();			
 					IRDSPlayerControls playercontrols = sleepingCopOL.GetComponent<IRDSPlayerControls> ();
-					playerInput.aB = true;
+					playerInput.SetCarPilot(true);
 
 					// Drivetrain settings are only applied to cars that use the built-in physics.
 					// Cars with external physics are skipped here and below.
@@ -571,7 +571,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					// An AI demo sets aB back to false for the player car as well.
 					if (levelSettings.AIcarDemo) {
-						playerInput.aB = false;
+						playerInput.SetCarPilot(false);
 					}
 
 					playerControll.alwaysRespawn = levelSettings.alwaysRespawnPlayers;
@@ -580,27 +580,27 @@ public class IRDSPlaceCars : MonoBehaviour
 					if (playerCounts == 0) {
 																
 						if (levelSettings.controlDigital) {
-							playerInput.aI = true;
+							playerInput.SetDigitalControl(true);
 						} else {
-							playerInput.aI = false;
+							playerInput.SetDigitalControl(false);
 						}
 
 
 						playerInput.absEnable = levelSettings.enableABS;
-						playerInput.u = levelSettings.abs;
+						playerInput.internalAbswheel = levelSettings.abs;
 						
 						playerInput.tclEnable = levelSettings.enableTCL;
-						playerInput.V = levelSettings.tcl;
-						playerInput.v = levelSettings.tclMinSpd;
+						playerInput.internalTctlwheel = levelSettings.tcl;
+						playerInput.internalTctlSLIP = levelSettings.tclMinSpd;
 						
 						playerInput.escEnable = levelSettings.enableESC;
-						playerInput.W = levelSettings.esc;
+						playerInput.internalEscfactor = levelSettings.esc;
 						
 						playerInput.steerHelpEnable = levelSettings.enableSteerHelp;
-						playerInput.w = levelSettings.steerHelp;
+						playerInput.internalSteerHelpFactor = levelSettings.steerHelp;
 						
 						
-						playerControll.al = levelSettings.playerName;
+						playerControll.answersName = levelSettings.playerName;
 
 						playerControll.pitsAutopilot = levelSettings.pitsAutoPilot;
 						playerControll.autoBrake = levelSettings.autoBrake;
@@ -610,7 +610,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 						if (!playerControll.isExternalCarPhysics) {
 							sleepingCopOL.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
-							playerInput.GetDrivetrain ().Cz = levelSettings.automaticGearShifting;
+							playerInput.GetDrivetrain ().automatic = levelSettings.automaticGearShifting;
 							playerInput.GetDrivetrain ().automaticClucth = levelSettings.automaticClutch;
 						}
 
@@ -660,26 +660,26 @@ public class IRDSPlaceCars : MonoBehaviour
 						// Other players are indexed from 0, one below playerCounts, because index
 						// 0 of playerCounts is the main player.
 						if (levelSettings.otherPlayers [playerCounts - 1].controlDigital) {
-							playerInput.aI = true;
+							playerInput.SetDigitalControl(true);
 						} else {
-							playerInput.aI = false;
+							playerInput.SetDigitalControl(false);
 						}
 
 						playerInput.absEnable = levelSettings.otherPlayers[playerCounts - 1].enableABS;
-						playerInput.u = levelSettings.otherPlayers[playerCounts - 1].abs;
+						playerInput.internalAbswheel = levelSettings.otherPlayers[playerCounts - 1].abs;
 						
 						playerInput.tclEnable = levelSettings.otherPlayers[playerCounts - 1].enableTCL;
-						playerInput.V = levelSettings.otherPlayers[playerCounts - 1].tcl;
-						playerInput.v = levelSettings.otherPlayers[playerCounts - 1].tclMinSpd;
+						playerInput.internalTctlwheel = levelSettings.otherPlayers[playerCounts - 1].tcl;
+						playerInput.internalTctlSLIP = levelSettings.otherPlayers[playerCounts - 1].tclMinSpd;
 						
 						playerInput.escEnable = levelSettings.otherPlayers[playerCounts - 1].enableESC;
-						playerInput.W = levelSettings.otherPlayers[playerCounts - 1].esc;
+						playerInput.internalEscfactor = levelSettings.otherPlayers[playerCounts - 1].esc;
 						
 						playerInput.steerHelpEnable = levelSettings.otherPlayers[playerCounts - 1].enableSteerHelp;
-						playerInput.w = levelSettings.otherPlayers[playerCounts - 1].steerHelp;
+						playerInput.internalSteerHelpFactor = levelSettings.otherPlayers[playerCounts - 1].steerHelp;
 						
 						
-						playerControll.al = levelSettings.otherPlayers[playerCounts - 1].playerName;
+						playerControll.answersName = levelSettings.otherPlayers[playerCounts - 1].playerName;
 
 						playerControll.pitsAutopilot = levelSettings.otherPlayers[playerCounts - 1].pitsAutoPilot;
 						playerControll.autoBrake = levelSettings.otherPlayers[playerCounts - 1].autoBrake;
@@ -690,7 +690,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 						if (!playerControll.isExternalCarPhysics) {
 							sleepingCopOL.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
-							playerInput.GetDrivetrain ().Cz = levelSettings.otherPlayers [playerCounts - 1].automaticGearShifting;
+							playerInput.GetDrivetrain ().automatic = levelSettings.otherPlayers [playerCounts - 1].automaticGearShifting;
 							playerInput.GetDrivetrain ().automaticClucth = levelSettings.otherPlayers [playerCounts - 1].automaticClutch;
 						}
 							
@@ -871,7 +871,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					// AI cars are set with aB false and aI false, unlike players, whose values
 					// come from their own settings.
-					carInputs.aB = false;
+					carInputs.SetCarPilot(false);
 						
 					if (!tempCarControlAI.isExternalCarPhysics) {
 						// Nitro is emptied for AI unless it is enabled both globally and for AI.
@@ -891,7 +891,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					
 					
 					tempCarControlAI.pitsAutopilot = false;
-					carInputs.aI = false;
+					carInputs.SetDigitalControl(false);
 						
 					if (!tempCarControlAI.isExternalCarPhysics) {
 						carInputs.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
@@ -1328,7 +1328,7 @@ public class IRDSPlaceCars : MonoBehaviour
 	/// </summary>
 	void loadAI(ref IRDSCarControllerAI AIDriver, string name, DriversSettings[] driverSettings) {
 
-		AIDriver.al = name;
+		AIDriver.answersName = name;
 
 		// Out-of-range skill bounds are corrected in levelSettings itself, so the correction
 		// carries over to every later driver.
@@ -1415,7 +1415,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		IRDSCarControllInput playerInput = playerControll.GetComponent<IRDSCarControllInput> ();
 		IRDSPlayerControls playercontrols = playerControll.GetComponent<IRDSPlayerControls> ();
-		playerInput.aB = true;		
+		playerInput.SetCarPilot(true);		
 		
 		// Player numbers continue after the players placed in Awake.
 		playerControll.playerNumber = playerCounts;
@@ -1427,7 +1427,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		if (!playerControll.isExternalCarPhysics) {
 			playerInput.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
 			playerControll.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
-			playerInput.GetDrivetrain ().Cz = controls.automaticGearShifting;
+			playerInput.GetDrivetrain ().automatic = controls.automaticGearShifting;
 			playerInput.GetDrivetrain ().automaticClucth = controls.automaticClutch;
 		}
 		
@@ -1448,12 +1448,12 @@ public class IRDSPlaceCars : MonoBehaviour
 		}
 
 		if (controls.controlDigital) {
-			playerInput.aI = true;
+			playerInput.SetDigitalControl(true);
 		} else {
-			playerInput.aI = false;
+			playerInput.SetDigitalControl(false);
 		}
 		
-		playerControll.al = controls.playerName;
+		playerControll.answersName = controls.playerName;
 		playerControll.pitsAutopilot = controls.pitsAutoPilot;
 		playerControll.autoBrake = controls.autoBrake;
 		playerControll.autoSteering = controls.autoSteering;
@@ -1542,7 +1542,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		
 		IRDSCarControllInput playerInput = player.GetComponent<IRDSCarControllInput> ();
-		playerInput.aB = true;
+		playerInput.SetCarPilot(true);
 		
 		
 		//Adding car to the race statistics
@@ -1575,7 +1575,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		if (!player.isExternalCarPhysics) {
 			playerInput.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
 			player.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
-			playerInput.GetDrivetrain ().Cz = controls.automaticGearShifting;
+			playerInput.GetDrivetrain ().automatic = controls.automaticGearShifting;
 			playerInput.GetDrivetrain ().automaticClucth = controls.automaticClutch;
 		}
 
@@ -1598,12 +1598,12 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		
 		if (controls.controlDigital) {
-			playerInput.aI = true;
+			playerInput.SetDigitalControl(true);
 		} else {
-			playerInput.aI = false;
+			playerInput.SetDigitalControl(false);
 		}
 		
-		player.al = controls.playerName;
+		player.answersName = controls.playerName;
 
 		player.pitsAutopilot = controls.pitsAutoPilot;
 		player.autoBrake = controls.autoBrake;
@@ -1703,16 +1703,16 @@ public class IRDSPlaceCars : MonoBehaviour
 		playercontrols.throttleRawInput = controlAsigments.throttleRawInput;
 		playercontrols.clutchRawInput = controlAsigments.clutchRawInput;
 		
-		playercontrols.cw = controlAsigments.steerCorrectionFactor;
-		playercontrols.cv = controlAsigments.steerReleaseTime;
-		playercontrols.cu = controlAsigments.steerTime;
-		playercontrols.cW = controlAsigments.veloSteerReleaseTime;
-		playercontrols.cV = controlAsigments.veloSteerTime;
+		playercontrols.targetSteerCorrecTionFactor = controlAsigments.steerCorrectionFactor;
+		playercontrols.targetSteerReleaseTime = controlAsigments.steerReleaseTime;
+		playercontrols.targetSteerTime = controlAsigments.steerTime;
+		playercontrols.targetVeloSteerReleaseTime = controlAsigments.veloSteerReleaseTime;
+		playercontrols.targetVeloSteerTime = controlAsigments.veloSteerTime;
 		
-		playercontrols.cT = controlAsigments.throttleReleaseTime;
-		playercontrols.cS = controlAsigments.throttleTime;
-		playercontrols.cs = controlAsigments.throttleTimeTraction;
-		playercontrols.ct = controlAsigments.throttleReleaseTimeTraction;
+		playercontrols.targetThrottleReleaseTimeOffDrivetrain = controlAsigments.throttleReleaseTime;
+		playercontrols.targetThrottleTime = controlAsigments.throttleTime;
+		playercontrols.targetThrottleTimeOverDrivetrain = controlAsigments.throttleTimeTraction;
+		playercontrols.targetThrottleReleaseTimeOnDrivetrain = controlAsigments.throttleReleaseTimeTraction;
 		playercontrols.clutchTime = controlAsigments.clutchTime;
 		playercontrols.clutchReleaseTime = controlAsigments.clutchReleaseTime;
 		
@@ -1753,7 +1753,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		}
 
 		IRDSCarControllInput AIDriverInput = AIDriver.GetComponent<IRDSCarControllInput> ();
-		AIDriverInput.aB = false;
+		AIDriverInput.SetCarPilot(false);
 		AIDriver.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
 
 		AIDriver.enabled = true;
@@ -1762,7 +1762,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		AIDriver.pitsAutopilot = false;
 		AIDriver.respawnHeight = levelSettings.respawnHeight;
-		AIDriverInput.aI = false;
+		AIDriverInput.SetDigitalControl(false);
 		
 		if (!AIDriver.isExternalCarPhysics) {
 			AIDriverInput.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
@@ -1865,7 +1865,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		
 		IRDSCarControllInput AIDriverInput = AI.GetComponent<IRDSCarControllInput> ();
-		AIDriverInput.aB = false;
+		AIDriverInput.SetCarPilot(false);
 		
 		//Adding car to the race statistics
 		if (stadistics) {
@@ -1900,7 +1900,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		AI.pitsAutopilot = false;
 		
-		AIDriverInput.aI = false;
+		AIDriverInput.SetDigitalControl(false);
 
 		AI.SetRespawnTimer (levelSettings.respawnTime);
 		AI.SetUnstuckTime (levelSettings.unstuckTime);
@@ -1990,7 +1990,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		tempObstacle.GetComponent<IRDSNavigateTWaypoints> ().enabled = true;
 		
-		tempObstacleInput.aB = false;
+		tempObstacleInput.SetCarPilot(false);
 		tempObstacle.enabled = true;
 		
 		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
@@ -2101,7 +2101,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					IRDSCarCamera cameraScript = transform.root.GetComponentInChildren<IRDSCarCamera> ();
 					
 					// aB is set to the opposite of isAI.
-					newAIRacer.GetCarInputs().aB = !isAI;
+					newAIRacer.GetCarInputs().SetCarPilot(!isAI);
 					
 					//Adding car to the race statistics
 					if (stadistics) {

@@ -160,7 +160,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 	public void ClearCurrentMobileInput(){
 		// Destroys the parent holding the mobile buttons. Every button shares that parent, so the
 		// first destroyed button removes them all, and the method returns there.
-		if(controlType == ControlType.Mobile && IRcci.playerCar){
+		if(controlType == ControlType.Mobile && IRcci.GetCarPilot()){
 			if(mobileControls.Count > 0){
 				if(mobileControls[mobileControlSelected].customButtons.Count > 0){
 					for(int i=0; i < mobileControls[mobileControlSelected].customButtons.Count; i++){
@@ -215,7 +215,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 	}
 
 	public void InitializeInputs(){
-		if(controlType == ControlType.Mobile && IRcci.playerCar){
+		if(controlType == ControlType.Mobile && IRcci.GetCarPilot()){
 			Input.multiTouchEnabled = true;
 			if(mobileControls.Count > 0){
 				// Zero x/y scale lets the pixelInset set the on-screen size of each GUITexture
@@ -360,25 +360,25 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		//Raw Inputs Setting
 		if(steerRawInput.analogRawInputs){
-			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.ps3Controls == false)){
+			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.GetDigitalControl() == false)){
 				steerRawInput.lowPassValue = Input.GetAxis(steeringAxis);
 				steerRawInput.LowPassFilterFactor = steerRawInput.updateInterval / steerRawInput.LowPassKernelWidthInSeconds;
 			}
 		}
 		if(throttleRawInput.analogRawInputs){
-			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.ps3Controls == false)){
+			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.GetDigitalControl() == false)){
 				throttleRawInput.lowPassValue = Input.GetAxis(throttleAxis);
 				throttleRawInput.LowPassFilterFactor = throttleRawInput.updateInterval / throttleRawInput.LowPassKernelWidthInSeconds;
 			}
 		}
 		if(brakeRawInput.analogRawInputs){
-			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.ps3Controls == false)){
+			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.GetDigitalControl() == false)){
 				brakeRawInput.lowPassValue = Input.GetAxis(brakeAxis);
 				brakeRawInput.LowPassFilterFactor = brakeRawInput.updateInterval / brakeRawInput.LowPassKernelWidthInSeconds;
 			}
 		}
 		if(clutchRawInput.analogRawInputs){
-			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.ps3Controls == false)){
+			if(controlType == ControlType.Analogue || (controlType == ControlType.Old_Previus_Version && IRcci.GetDigitalControl() == false)){
 				clutchRawInput.lowPassValue = Input.GetAxis(clutchAxis);
 				clutchRawInput.LowPassFilterFactor = clutchRawInput.updateInterval / clutchRawInput.LowPassKernelWidthInSeconds;
 			}
@@ -394,10 +394,10 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		// A timeScale of 0 (paused) freezes all input, so the ramps do not jump when the game
 		// resumes.
-		if(Time.timeScale != 0 && controlType != ControlType.External && IRcci.playerCar){
+		if(Time.timeScale != 0 && controlType != ControlType.External && IRcci.GetCarPilot()){
 			switch(controlType){
 				case ControlType.Old_Previus_Version:
-					if(IRcci.ps3Controls){
+					if(IRcci.GetDigitalControl()){
 						CarControllerDigitalInputs();
 					}else{
 						CarControllerAnalogueInput();
@@ -597,12 +597,12 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		cd.brakeWanted = Mathf.Clamp01(cd.brakeWanted);
 		if(!IRcci.auto2)
-			IRcci.steerinput = cd.steerWanted;
+			IRcci.innerSteerInput = cd.steerWanted;
 		if(!IRcci.auto1)
-			IRcci.brakeinput = cd.brakeWanted;
+			IRcci.innerBrakeInput = cd.brakeWanted;
 		if(!IRcci.auto3)
-			IRcci.throttleinput = cd.throttleWanted;
-		IRcci.handbrakeinput = cd.handBrakeWanted;
+			IRcci.throttleInput = cd.throttleWanted;
+		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
 		float chInput = 0;
 		if(!clutchRawInput.analogRawInputs){
 			chInput = Mathf.Clamp((Input.GetAxis (clutchAxis) + 1) / 2, -1, 1);
@@ -722,15 +722,15 @@ public class IRDSPlayerControls : MonoBehaviour {
 			cd.throttleTimer -= Time.deltaTime/targetThrottleReleaseTimeOffDrivetrain;
 		}
 		cd.throttleTimer = Mathf.Clamp01(cd.throttleTimer);
-		// Brake ramps at the throttle rates. When avgVelo is below 0.2, or there is no drivetrain,
+		// Brake ramps at the throttle rates. When wheelsAngularRotation is below 0.2, or there is no drivetrain,
 		// the shorter press and release times apply to make the car faster to hold.
 		if(brake){
-			if(IRdt != null && IRdt.avgVelo < .2f)
+			if(IRdt != null && IRdt.wheelsAngularRotation < .2f)
 				cd.brakeWanted += Time.deltaTime/targetThrottleTime;
 			else
 				cd.brakeWanted += Time.deltaTime/targetThrottleTimeOverDrivetrain;
 		}else{
-			if(IRdt != null && IRdt.avgVelo < .2f)
+			if(IRdt != null && IRdt.wheelsAngularRotation < .2f)
 				cd.brakeWanted -= Time.deltaTime/targetThrottleReleaseTimeOffDrivetrain;
 			else
 				cd.brakeWanted -= Time.deltaTime/targetThrottleReleaseTimeOnDrivetrain;
@@ -755,12 +755,12 @@ public class IRDSPlayerControls : MonoBehaviour {
 				IRcci.StartEngine();
 		}
 		if(!IRcci.auto2)
-			IRcci.steerinput = cd.steerWanted;
+			IRcci.innerSteerInput = cd.steerWanted;
 		if(!IRcci.auto1)
-			IRcci.brakeinput = cd.brakeWanted;
+			IRcci.innerBrakeInput = cd.brakeWanted;
 		if(!IRcci.auto3)
-			IRcci.throttleinput = cd.throttleTimer;
-		IRcci.handbrakeinput = cd.handBrakeWanted;
+			IRcci.throttleInput = cd.throttleTimer;
+		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
 		IRcci.inputClutch = clutchInput;
 		if(Input.GetKeyDown(activateSirenKey)){
 				if(IRcci.activatePoliceSiren){
@@ -1060,12 +1060,12 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		cd.throttleTimer = Mathf.Clamp01(cd.throttleTimer);
 		if(tmpBrake){
-			if(IRdt != null && IRdt.avgVelo < .2f)
+			if(IRdt != null && IRdt.wheelsAngularRotation < .2f)
 				cd.brakeWanted += Time.deltaTime/targetThrottleTime;
 			else
 				cd.brakeWanted += Time.deltaTime/targetThrottleTimeOverDrivetrain;
 		}else{
-			if(IRdt != null && IRdt.avgVelo < .2f)
+			if(IRdt != null && IRdt.wheelsAngularRotation < .2f)
 				cd.brakeWanted -= Time.deltaTime/targetThrottleReleaseTimeOffDrivetrain;
 			else
 				cd.brakeWanted -= Time.deltaTime/targetThrottleReleaseTimeOnDrivetrain;
@@ -1133,12 +1133,12 @@ public class IRDSPlayerControls : MonoBehaviour {
 				break;
 		}
 		if(!IRcci.auto2)
-			IRcci.steerinput = cd.steerWanted;
+			IRcci.innerSteerInput = cd.steerWanted;
 		if(!IRcci.auto1)
-			IRcci.brakeinput = cd.brakeWanted;
+			IRcci.innerBrakeInput = cd.brakeWanted;
 		if(!IRcci.auto3)
-			IRcci.throttleinput = cd.throttleTimer;
-		IRcci.handbrakeinput = cd.handBrakeWanted;
+			IRcci.throttleInput = cd.throttleTimer;
+		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
 		IRcci.inputClutch = clutchInput;
 	}
 	/// <summary>
@@ -1187,7 +1187,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 	public void OnGUI(){
 		// Bounds check on mobileControlSelected. The other mobile methods index the list without
 		// it.
-		if(mobileControlSelected < mobileControls.Count && IRcci.playerCar && controlType == ControlType.Mobile){
+		if(mobileControlSelected < mobileControls.Count && IRcci.GetCarPilot() && controlType == ControlType.Mobile){
 			Color oldGuiColor = GUI.color;
 			IRDSMobileControlers layout = mobileControls[mobileControlSelected];
 			if(layout.mobileType == MobileType.TouchSteering){
@@ -1210,7 +1210,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					Vector2 wheelCenter = new Vector2(layout.rTouchStr.x + layout.touchSteeringSize.x/2, layout.rTouchStr.y + layout.touchSteeringSize.y/2);
 					// Rotation persists in GUI.matrix for the rest of this OnGUI call. Only
 					// GUI.color is restored afterwards.
-					GUIUtility.RotateAroundPivot(IRcci.steerinput * layout.touchSteeringMaxAngle, wheelCenter);
+					GUIUtility.RotateAroundPivot(IRcci.innerSteerInput * layout.touchSteeringMaxAngle, wheelCenter);
 					GUI.DrawTexture(layout.rTouchStr, layout.touchSteering);
 				}
 			}

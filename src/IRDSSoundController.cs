@@ -386,9 +386,9 @@ public class IRDSSoundController : MonoBehaviour
         
         CreateTireBumpSound();
         
-		// Turbo sources exist only when Cs is nonzero. Update repeats the same test, and silence
+		// Turbo sources exist only when psi is nonzero. Update repeats the same test, and silence
 		// checks these two sources for null.
-		if (drivetrain && drivetrain.Cs != 0f)
+		if (drivetrain && drivetrain.psi != 0f)
 		{
 			turboSource = CreateAudioSource(turboSound, true, 0f, true, true, false, "Turbo");
 			blowOffValveSource = CreateAudioSource(blowOffValveSound, false, 0f, false, false, false, "BlowoffValve");
@@ -444,7 +444,7 @@ public class IRDSSoundController : MonoBehaviour
 			}
 
 			// TURBO
-			if (drivetrain && drivetrain.Cs != 0f) {
+			if (drivetrain && drivetrain.psi != 0f) {
             
 				// TURBO SOUND
 				if (turboSound != null && turboSource != null) {
@@ -520,15 +520,15 @@ public class IRDSSoundController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// There is one source and one timestamp per wheel in carInput.U, in the same order.
+	/// There is one source and one timestamp per wheel in carInput.allWheels, in the same order.
 	/// UpdateTireBumpSound indexes both arrays by wheel position.
 	/// </summary>
 	void CreateTireBumpSound ()
     {
-		tireBumpSource = new AudioSource[carInput.U.Length];
-		lastTireBumpTime = new float[carInput.U.Length];
+		tireBumpSource = new AudioSource[carInput.allWheels.Length];
+		lastTireBumpTime = new float[carInput.allWheels.Length];
 		int i = 0;
-		foreach (IRDSWheel w in carInput.U) {
+		foreach (IRDSWheel w in carInput.allWheels) {
 			tireBumpSource [i] = CreateAudioSource (tireBump, false, 0f, false, false, false, "TireBump1", transform.InverseTransformPoint (w.transform.position), Quaternion.identity);
 			i++;
 		}
@@ -538,7 +538,7 @@ public class IRDSSoundController : MonoBehaviour
     {
 		int i = 0;
 		tiresForce = 0;
-		foreach (IRDSWheel w in carInput.U) {
+		foreach (IRDSWheel w in carInput.allWheels) {
 			// Each wheel adds (Fx + Fy) / 2 divided by its normal force. A wheel with zero normal
 			// force gives an infinite or NaN term, and the code after the loop deals with that.
 			tiresForce += (w.Fx + w.Fy)/2/w.GetNormalForce();
@@ -582,7 +582,7 @@ public class IRDSSoundController : MonoBehaviour
 
 		// With no wheels, or with a NaN term, the average is NaN and becomes 0. An infinite
 		// average becomes 1 after Abs and Clamp01.
-		tiresForce /= carInput.U.Length;
+		tiresForce /= carInput.allWheels.Length;
 		if(float.IsNaN(tiresForce)){
 			tiresForce = 0f;
 		}else{
@@ -593,13 +593,13 @@ public class IRDSSoundController : MonoBehaviour
 	void engineSoundUpdate ()
     {
 		// engineMaxPitch is added on top of engineMinPitch, not used as a ceiling. With 0.5 and
-		// 1.3, a ca / CR of 0.5 gives 1.15, and a ratio of 1 gives 1.8.
-		engineSource.pitch = (engineMinPitch + engineMaxPitch * (drivetrain.ca / drivetrain.CR));
-		if (drivetrain.Cq != 0) {
-			// Volume runs from 40 % to 100 % of master × multiplier as ca / CR goes from 0 to 1.
+		// 1.3, a RPM / maxRPM of 0.5 gives 1.15, and a ratio of 1 gives 1.8.
+		engineSource.pitch = (engineMinPitch + engineMaxPitch * (drivetrain.RPM / drivetrain.maxRPM));
+		if (drivetrain.minRPM != 0) {
+			// Volume runs from 40 % to 100 % of master × multiplier as RPM / maxRPM goes from 0 to 1.
 			// The else branch fades by 0.01 per frame, so the fade's speed depends on frame rate,
 			// and AudioSource clamps volume at 0.
-			engineSource.volume = masterVolume * engineVolumeMultiplier * (0.4f + 0.6f * (drivetrain.ca / drivetrain.CR));
+			engineSource.volume = masterVolume * engineVolumeMultiplier * (0.4f + 0.6f * (drivetrain.RPM / drivetrain.maxRPM));
 		} else {
             engineSource.volume -= 0.01f;
 		}
@@ -698,9 +698,9 @@ public class IRDSSoundController : MonoBehaviour
 
 	void turboSounsUpdate ()
     {
-		turboSource.pitch = (turboMinPitch + turboMaxPitch * drivetrain.ca / drivetrain.CR);
-		if (drivetrain.Cy > 0.0f && drivetrain.Cq != 0) {
-			turboSource.volume = masterVolume * (turboMinVol + turboMaxVol * drivetrain.Cy) * turboVolumeMultiplier;
+		turboSource.pitch = (turboMinPitch + turboMaxPitch * drivetrain.RPM / drivetrain.maxRPM);
+		if (drivetrain.throttlePos > 0.0f && drivetrain.minRPM != 0) {
+			turboSource.volume = masterVolume * (turboMinVol + turboMaxVol * drivetrain.throttlePos) * turboVolumeMultiplier;
 		} else {
             turboSource.volume -= 0.01f;
 		}
@@ -712,20 +712,20 @@ public class IRDSSoundController : MonoBehaviour
 	void blowOffValveSoundUpdate ()
     {
 		// The latch lets the blow-off play once per event. It re-arms only when the condition
-		// fails and Cy is nonzero. CU and cB are zeroed on the drivetrain so the same state cannot
+		// fails and throttlePos is nonzero. turboPSI and maxedRPM are zeroed on the drivetrain so the same state cannot
 		// trigger it again at once.
-		if (drivetrain.CU > drivetrain.Cs / 2 && drivetrain.cB > drivetrain.ca && drivetrain.cB > drivetrain.CR / 1.05 && drivetrain.Cy < 0.8f && !blowOffValvePlayed) {
+		if (drivetrain.turboPSI > drivetrain.psi / 2 && drivetrain.maxedRPM > drivetrain.RPM && drivetrain.maxedRPM > drivetrain.maxRPM / 1.05 && drivetrain.throttlePos < 0.8f && !blowOffValvePlayed) {
             if (!blowOffValveSource.isPlaying) {
-                // With CU / Cs at 0.9, the volume factor is 0.9 − 0.7 = 0.2. At or below 0.7 the
+                // With turboPSI / psi at 0.9, the volume factor is 0.9 − 0.7 = 0.2. At or below 0.7 the
                 // blow-off plays silent.
-                blowOffValveSource.volume = masterVolume * Mathf.Clamp01 (drivetrain.CU / drivetrain.Cs - 0.7f) * blowOffValveVolumeMultiplier;
+                blowOffValveSource.volume = masterVolume * Mathf.Clamp01 (drivetrain.turboPSI / drivetrain.psi - 0.7f) * blowOffValveVolumeMultiplier;
                 blowOffValveSource.Play ();
                 blowOffValvePlayed = true;
                 turboBlowingOff = true;
-                drivetrain.CU = 0;
-                drivetrain.cB = 0;
+                drivetrain.turboPSI = 0;
+                drivetrain.maxedRPM = 0;
             }
-		} else if (drivetrain.Cy != 0f) {
+		} else if (drivetrain.throttlePos != 0f) {
             blowOffValvePlayed = false;
 		}
 	}
@@ -769,7 +769,7 @@ public class IRDSSoundController : MonoBehaviour
 		// stays 0, and only the time check limits them.
 		if (drivetrain && Time.time - backFireLength > lastBackFireTime) {
             backfire = true;
-			backFireSource.volume = masterVolume * (0.5f * drivetrain.ca / drivetrain.CR + 0.1f * drivetrain.CV / drivetrain.cD) * backFireVolumeMultiplier;
+			backFireSource.volume = masterVolume * (0.5f * drivetrain.RPM / drivetrain.maxRPM + 0.1f * drivetrain.engineTorque / drivetrain.maxTorque) * backFireVolumeMultiplier;
 			backFireSource.PlayOneShot (backFireSound);
 			lastBackFireTime = Time.time;
 		}
@@ -801,7 +801,7 @@ public class IRDSSoundController : MonoBehaviour
 			case IRDSAudioPitchOptions.RpmDependent :
 				if (drivetrain)
                 {
-					extraAudioClips [i].source.pitch = extraAudioClips [i].minPitch + extraAudioClips [i].maxPitch * drivetrain.ca / drivetrain.CR;
+					extraAudioClips [i].source.pitch = extraAudioClips [i].minPitch + extraAudioClips [i].maxPitch * drivetrain.RPM / drivetrain.maxRPM;
 				}
 				break;
 
@@ -813,7 +813,7 @@ public class IRDSSoundController : MonoBehaviour
 
 			case IRDSAudioPitchOptions.ThrottleDependent :
 
-				extraAudioClips [i].source.pitch = extraAudioClips [i].minPitch + extraAudioClips [i].maxPitch * carInput.aA;
+				extraAudioClips [i].source.pitch = extraAudioClips [i].minPitch + extraAudioClips [i].maxPitch * carInput.throttleInput;
 
 				break;
 
@@ -842,7 +842,7 @@ public class IRDSSoundController : MonoBehaviour
 				
 			case IRDSAudioVolumeOptions.RpmDependent :
 				if (drivetrain){
-					extraAudioClips [i].source.volume = masterVolume * extraAudioClips [i].minVol + extraAudioClips [i].maxVol * drivetrain.ca / drivetrain.CR;
+					extraAudioClips [i].source.volume = masterVolume * extraAudioClips [i].minVol + extraAudioClips [i].maxVol * drivetrain.RPM / drivetrain.maxRPM;
 				}
 				break;
 
@@ -855,7 +855,7 @@ public class IRDSSoundController : MonoBehaviour
 				break;
 				
 			case IRDSAudioVolumeOptions.ThrottleDependent :
-				extraAudioClips [i].source.volume = masterVolume * (extraAudioClips [i].minVol + extraAudioClips [i].maxVol * carInput.aA);
+				extraAudioClips [i].source.volume = masterVolume * (extraAudioClips [i].minVol + extraAudioClips [i].maxVol * carInput.throttleInput);
 				break;
 
 			case IRDSAudioVolumeOptions.Tire_Grip_n_Force :
@@ -1067,12 +1067,12 @@ public class IRDSSoundController : MonoBehaviour
 
 
 			// The curve volume multiplies whatever the volume option above produced. The source
-			// plays only while ca is nonzero and stops when ca is 0.
+			// plays only while RPM is nonzero and stops when RPM is 0.
 			if (extraAudioClips [i].useCurves && extraAudioClips [i].engineDependent) {
-				extraAudioClips [i].source.volume *= extraAudioClips[i].rpmVol.Evaluate (drivetrain.ca) * extraAudioClips[i].throttleVol.Evaluate (drivetrain.Cy);
-				extraAudioClips [i].source.pitch = extraAudioClips[i].rpmPitch.Evaluate (drivetrain.ca);
+				extraAudioClips [i].source.volume *= extraAudioClips[i].rpmVol.Evaluate (drivetrain.RPM) * extraAudioClips[i].throttleVol.Evaluate (drivetrain.throttlePos);
+				extraAudioClips [i].source.pitch = extraAudioClips[i].rpmPitch.Evaluate (drivetrain.RPM);
 
-				if(drivetrain.ca == 0){
+				if(drivetrain.RPM == 0){
 					extraAudioClips [i].source.Stop ();
 				}else{
 					if(!extraAudioClips [i].source.isPlaying){

@@ -354,7 +354,7 @@ public class IRDSStatistics : MonoBehaviour
             if (o.GetCarInputs().GetDrivetrain() != null || o.isExternalCarPhysics)
             {
                 // With dontAddCops set, cop cars are left out unless they are the player's car.
-                if(!dontAddCops || (dontAddCops && !o.copMode || o.GetCarInputs().isPlayerCar))
+                if(!dontAddCops || (dontAddCops && !o.copMode || o.GetCarInputs().GetCarPilot()))
                 {
                     if(!opponents.Contains(o))
                     {
@@ -374,7 +374,7 @@ public class IRDSStatistics : MonoBehaviour
         startTimerTime = TimerStart();
         // Initializing
         carCamera = UnityEngine.Object.FindObjectOfType(typeof(IRDSCarCamera)) as IRDSCarCamera;
-        carCamera.ctext.enabled = false;
+        carCamera.infoText.enabled = false;
         createMinimap();
         createNewTexturesAndLabels();
         createPositionGUI();
@@ -422,7 +422,7 @@ public class IRDSStatistics : MonoBehaviour
                 waitingSeconds1 = Mathf.RoundToInt(getEllapsedTime(startTimerTime)) % 60;
                 if (waitingSeconds1 > (startCounterTime + 1))
                 {
-                    carCamera.ctext.enabled = false;
+                    carCamera.infoText.enabled = false;
                 }
                 CheckOtherTexturesStatus();
                 
@@ -568,7 +568,7 @@ public class IRDSStatistics : MonoBehaviour
     /// </summary>
     private int startRace(int sec2)
     {
-        carCamera.ctext.enabled = true;
+        carCamera.infoText.enabled = true;
         // The get ellasedTime is necessary because of the difference in times due to countdown
 
         float ellasedTime = getEllapsedTime(startTimerTime);
@@ -578,11 +578,11 @@ public class IRDSStatistics : MonoBehaviour
         int waitingSeconds1 = Mathf.RoundToInt(ellasedTime) % 60;
         if (reverseCountDown)
         {
-            carCamera.ctext.text = (1 + startCounterTime - waitingSeconds1).ToString();
+            carCamera.infoText.text = (1 + startCounterTime - waitingSeconds1).ToString();
         }
         else
         {
-            carCamera.ctext.text = waitingSeconds1.ToString();
+            carCamera.infoText.text = waitingSeconds1.ToString();
         }
         // The race start happens on the frame that first reaches this second. After that
         // getCanRace is true, so Update stops calling this method.
@@ -592,7 +592,7 @@ public class IRDSStatistics : MonoBehaviour
             {
                 audioSource.Play();
             }
-            carCamera.ctext.text = goText;
+            carCamera.infoText.text = goText;
             getCanRace = true;
 
             // Every opponent gets the same start time, so their elapsed and total times share one
@@ -607,15 +607,15 @@ public class IRDSStatistics : MonoBehaviour
         }
         else if (waitingSeconds1 > (startCounterTime + 2))
         {
-            carCamera.ctext.enabled = true;
+            carCamera.infoText.enabled = true;
         }
         else if (waitingSeconds1 < 1)
         {
-            carCamera.ctext.enabled = false;
+            carCamera.infoText.enabled = false;
         }
         else if (waitingSeconds1 >= 1)
         {
-            carCamera.ctext.enabled = true;
+            carCamera.infoText.enabled = true;
         }
 
         // One beep when the shown second changes, except on the "go" second, which has its own
@@ -977,7 +977,7 @@ public class IRDSStatistics : MonoBehaviour
                         driverGUIs[i].guiTexture.texture = opponents[i].myIcon;
                     }
                 }
-                else if (!opponents[i].GetCarInputs().isPlayerCar)
+                else if (!opponents[i].GetCarInputs().GetCarPilot())
                 {
                     if (driverGUIs[i].guiTexture.texture != spot)
                     {

@@ -775,7 +775,7 @@ public class IRDSWheel : MonoBehaviour {
         this.carInput = car.GetComponent<IRDSCarControllInput>();
         
         // Clamped to 0.05..1. The roll torque in FixedUpdate cancels it out.
-        torqueDist = Mathf.Clamp(transform.InverseTransformPoint(carInput.y.transform.position).y, 0.05f, 1f);
+        torqueDist = Mathf.Clamp(transform.InverseTransformPoint(carInput.gravityCenter.transform.position).y, 0.05f, 1f);
         
         //Get wheelCollider component and add if missing
         this.wheelCollider = base.gameObject.GetComponent<WheelCollider>();//Get wheelCollider component
@@ -992,7 +992,7 @@ public class IRDSWheel : MonoBehaviour {
         localVelocity = new Vector3(localVelocity.x, 0f, localVelocity.z);
         
         bool idle = false;
-        if(carInput.aA == 0){ //check if there is no throttle
+        if(carInput.throttleInput == 0){ //check if there is no throttle
             if(brakeInput == 0 || brakeFrictionTorque == 0){ //disables friction if no digital brake torque is applied
                 if(handBrakeInput == 0 || handBrakeFrictionTorque == 0){ //disables friction if no digital handbrake torque is applied
                     idle = true;
@@ -1138,9 +1138,9 @@ public class IRDSWheel : MonoBehaviour {
 			
             float sqrSpeed = this.carBody.velocity.sqrMagnitude;
             // Full tyre force and roll torque apply above about 2.83 m/s (sqrSpeed 8) or when
-            // carInput.aA is non-zero. Below that, only the force's size is applied, against the
+            // carInput.throttleInput is non-zero. Below that, only the force's size is applied, against the
             // wheel's point velocity.
-            if (sqrSpeed > 8f || carInput.aA != 0) {
+            if (sqrSpeed > 8f || carInput.throttleInput != 0) {
                 this.carBody.AddForceAtPosition(gForce, wheelTransform.position);
                 this.carBody.AddTorque(wheelTransform.forward * frd);
             }else {

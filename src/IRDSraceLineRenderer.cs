@@ -113,7 +113,7 @@ public class IRDSraceLineRenderer : MonoBehaviour {
             IRDSWPManager WPManager2 = (IRDSWPManager)GameObject.FindObjectOfType(typeof(IRDSWPManager));
 
 
-            if (WPManager2.rGR == true)
+            if (WPManager2.GR == true)
             {
 
                 Quaternion originalPointND = racingLinePoints[2].rotation;

@@ -38,15 +38,15 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
             MAtimestart = TimerStart(); //restart timer
 
 
-            if ((Time.timeScale != 0) && IRDSStatistics.rAIOB)
+            if ((Time.timeScale != 0) && IRDSStatistics.getCanRace)
             {
 
                 // Only segments strictly ahead of the car and fewer than 100 waypoints ahead are
                 // tinted.
-                if ((IRDSStatistics.CurrentStatistics != null) && Hd > IRDSStatistics.CurrentStatistics.GetCurrentWaypointS() && Hd < IRDSStatistics.CurrentStatistics.GetCurrentWaypointS() + 100)
+                if ((IRDSStatistics.currentCar != null) && Hd > IRDSStatistics.currentCar.GetCurrentWaypointS() && Hd < IRDSStatistics.currentCar.GetCurrentWaypointS() + 100)
                 {
 
-                    velocitat_final = IRDSStatistics.CurrentStatistics.GetMaxSpeedEspec(Hd);
+                    velocitat_final = IRDSStatistics.currentCar.GetMaxSpeedEspec(Hd);
 
 
                     fader = Color.white; //red green blue alpha  
@@ -57,8 +57,8 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
                     // Green and blue fall as the car's speed nears and passes the recommended
                     // speed, so the line goes from white to red. Example: recommended 100, car 99
                     // gives 0.5; car 100 or faster gives full red.
-                    fader.g = Mathf.Clamp01((velocitat_final - IRDSStatistics.CurrentStatistics.GetCarInputs().GetCarSpeed()) / 2); //fade the color if velocitat final resulting exceed 2km
-                    fader.b = Mathf.Clamp01((velocitat_final - IRDSStatistics.CurrentStatistics.GetCarInputs().GetCarSpeed()) / 2);
+                    fader.g = Mathf.Clamp01((velocitat_final - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2); //fade the color if velocitat final resulting exceed 2km
+                    fader.b = Mathf.Clamp01((velocitat_final - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2);
 
 
 
@@ -78,7 +78,7 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
 
         //fading as car moves forward
-        if ((IRDSStatistics.CurrentStatistics != null) &&  IRDSStatistics.rAIOB && Hd < IRDSStatistics.CurrentStatistics.GetCurrentWaypointS() && Hd > IRDSStatistics.CurrentStatistics.GetCurrentWaypointS() - 2)
+        if ((IRDSStatistics.currentCar != null) &&  IRDSStatistics.getCanRace && Hd < IRDSStatistics.currentCar.GetCurrentWaypointS() && Hd > IRDSStatistics.currentCar.GetCurrentWaypointS() - 2)
         {
 
 

@@ -1,0 +1,9 @@
+namespace A
+{
+	/// <summary>
+	/// Type of IRDSWheel.wheelExtension, which nothing reads; holds nothing.
+	/// </summary>
+	public class B
+	{
+	}
+}
