@@ -569,7 +569,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						playerControll.respawn = false;
 					}
 
-					// An AI demo sets aB back to false for the player car as well.
+					// An AI demo sets the car pilot flag back to false for the player car as well.
 					if (levelSettings.AIcarDemo) {
 						playerInput.SetCarPilot(false);
 					}
@@ -620,7 +620,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							PlayerControlsAsigment (ref playercontrols, levelSettings.controlAsigments);
 						}
 
-						// Players also go through loadAI. It sets al to the name and rolls driver
+						// Players also go through loadAI. It sets answersName to the name and rolls driver
 						// behaviour values from the shared driver settings.
 						loadAI (ref playerControll, levelSettings.playerName, levelSettings.driverSettings);
 
@@ -869,7 +869,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempNav.SetManager (speedManager);
 					tempNav.lapCounterWidth = levelSettings.lapCounterWidth;
 
-					// AI cars are set with aB false and aI false, unlike players, whose values
+					// AI cars are set with the car pilot and digital control flags false, unlike players, whose values
 					// come from their own settings.
 					carInputs.SetCarPilot(false);
 						
@@ -1968,7 +1968,7 @@ public class IRDSPlaceCars : MonoBehaviour
 	
 
 	/// <summary>
-	/// Spawns an obstacle that drives on the waypoints with aB false. The hitMe argument is not
+	/// Spawns an obstacle that drives on the waypoints with the car pilot flag false. The hitMe argument is not
 	/// read here.
 	/// </summary>
 	public IRDSCarControllerAI AddNewObstacle(Object car, bool hitMe, Vector3 position, Vector3 rotation) {
@@ -2100,7 +2100,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					IRDSStatistics stadistics = transform.root.GetComponentInChildren<IRDSStatistics> ();	
 					IRDSCarCamera cameraScript = transform.root.GetComponentInChildren<IRDSCarCamera> ();
 					
-					// aB is set to the opposite of isAI.
+					// The car pilot flag is set to the opposite of isAI.
 					newAIRacer.GetCarInputs().SetCarPilot(!isAI);
 					
 					//Adding car to the race statistics

@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine: AudioClip, which has a length and no sound.
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public int samples { get; private set; }
+		public int channels { get; private set; }
+		public int frequency { get; private set; }
+
+		public float length
+		{
+			get { return frequency > 0 ? (float)samples / frequency : 0f; }
+		}
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+		}
+	}
+}

@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine: AudioSource, a holder that plays nothing; it counts as playing for the clip's length (or while looping).
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool playOnAwake = true;
+		public bool mute;
+		public float maxDistance = 500f;
+		public AudioRolloffMode rolloffMode;
+		bool playing;
+		float startTime;
+
+		public bool isPlaying
+		{
+			get { return playing && clip != null && (loop || Time.time - startTime < clip.length); }
+		}
+
+		public void Play()
+		{
+			playing = true;
+			startTime = Time.time;
+		}
+
+		public void Stop()
+		{
+			playing = false;
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		{
+		}
+	}
+
+	public enum AudioRolloffMode
+	{
+		Logarithmic, Linear, Custom
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: Font, known by name only.
+namespace UnityEngine
+{
+	public class Font : Object
+	{
+		public Font(string name)
+		{
+			this.name = name;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine: Texture2D, a size without pixels.
+namespace UnityEngine
+{
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+}

@@ -1,0 +1,72 @@
+// Stand-in for the Unity engine: WheelCollider, which only finds the ground (the scripts apply the forces).
+namespace UnityEngine
+{
+	public class WheelCollider : Collider
+	{
+		public float radius = 0.5f;
+		public float suspensionDistance = 0.3f;
+		public JointSpring suspensionSpring = new JointSpring { spring = 35000f, damper = 4500f, targetPosition = 0.5f };
+		public Vector3 center;
+		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
+		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
+		float lastCompression;
+
+		public override Bounds bounds
+		{
+			get { return new Bounds(transform.TransformPoint(center), Vector3.one * radius * 2f); }
+		}
+
+		public bool isGrounded
+		{
+			get { return Physics.Cast(transform.TransformPoint(center), -transform.up, Reach, attachedRigidbody, out _); }
+		}
+
+		float Reach
+		{
+			get { return (radius + suspensionDistance) * transform.lossyScale.y; }
+		}
+
+		// The nearest collider straight below the centre within radius + suspension distance; the force is the spring's.
+		public bool GetGroundHit(out WheelHit hit)
+		{
+			hit = new WheelHit();
+			if (!Physics.Cast(transform.TransformPoint(center), -transform.up, Reach, attachedRigidbody, out RaycastHit ray))
+			{
+				lastCompression = 0f;
+				return false;
+			}
+			float compression = Reach - ray.distance;
+			float speed = (compression - lastCompression) / Time.fixedDeltaTime;
+			lastCompression = compression;
+			hit.point = ray.point;
+			hit.normal = ray.normal;
+			hit.collider = ray.collider;
+			hit.force = Mathf.Max(0f, suspensionSpring.spring * compression + suspensionSpring.damper * speed);
+			return true;
+		}
+	}
+
+	public struct WheelHit
+	{
+		public Vector3 point;
+		public Vector3 normal;
+		public Collider collider;
+		public float force;
+	}
+
+	public struct JointSpring
+	{
+		public float spring;
+		public float damper;
+		public float targetPosition;
+	}
+
+	public struct WheelFrictionCurve
+	{
+		public float extremumSlip;
+		public float extremumValue;
+		public float asymptoteSlip;
+		public float asymptoteValue;
+		public float stiffness;
+	}
+}
