@@ -736,8 +736,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					playerCounts++;
 
-					// Caps the counter so randomPos1[playerCounts + preCounts] stays on the AI
-					// entries that follow the players.
+					// Caps the counter so the player branch does not run again for the AI that
+					// follow the players.
 					if (playerCounts >= playersCount) {
 						playerCounts = playersCount - 1;
 					}
@@ -757,7 +757,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					// Cops spread along the racing line do not take a grid slot.
 					if (!levelSettings.spawnCopsAtRandomPos) {
-						usedGridPosition [randomPos1 [playerCounts + preCounts]] = true;
+						usedGridPosition [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts]] = true;
 					}
 
 					GameObject sleepingCopNC;
@@ -823,8 +823,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 					} else {
 						
-						// preCounts counts non-cop AI, and is used with playerCounts to find their
-						// grid slot.
+						// preCounts counts non-cop AI.
 						preCounts++;
 						
 						if (levelSettings.assignCarsToAIDrivers) {
@@ -883,8 +882,8 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempCarControlAI.enabled = true;
 					
 					tempCarControlAI.aL = pitNumber;
-					// Clamped to 0 so the index is never negative before any AI has been counted.
-					tempCarControlAI.myGridPosition = randomPos1 [playerCounts + preCounts - 1 < 0 ? 0 : playerCounts + preCounts - 1];
+					// The slot the car was placed on.
+					tempCarControlAI.myGridPosition = randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts];
 					
 					
 					tempCarControlAI.threeWideStyle = levelSettings.threeWideStyle;
@@ -2140,7 +2139,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	/// <summary>
 	/// Refuses to remove the only registered car. On success it clears the car from the other cars'
-	/// lists, from the camera and from the statistics, frees its grid slot and destroys it.
+	/// lists, from the camera and from the statistics, frees its grid slot, takes it off the
+	/// manager and destroys it.
 	/// </summary>
 	public bool RemoveCar(IRDSCarControllerAI car) {
 
@@ -2185,6 +2185,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			lastGridPosition--;
 			pitNumber--;
 			usedGridPosition[car.myGridPosition] = false;
+			transform.root.GetComponent<IRDSManager>().OpponentsVar.Remove(car);
 
 			Object.Destroy(car.gameObject);
 			return true;
