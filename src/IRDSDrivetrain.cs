@@ -262,7 +262,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 	        float  C1=enginePower/(powerRPM*2*Mathf.PI/60);
 	        // C2 is chosen so the falling curve passes through maxTorque at torqueRPM and C1 at
 	        // powerRPM.
-	        float C2 = (maxTorque- C1)/(2*torqueRPM*powerRPM-Sqr(powerRPM)-Sqr(torqueRPM));
+	        float C2 = (maxTorque- C1)/Sqr(powerRPM-torqueRPM);
 	        
 	        float r = maxTorque-C2*Sqr(RPM-torqueRPM);
 	        // Negative torque far past the peak is floored at zero.
