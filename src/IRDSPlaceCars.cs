@@ -1694,6 +1694,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		playercontrols.shiftDownKey = controlAsigments.shiftDownKey;
 		
 		playercontrols.clutchKey = controlAsigments.clutchKey;
+		playercontrols.clutchButton = controlAsigments.clutchButton;
 		
 		playercontrols.startEngineKey = controlAsigments.startEngineKey;
 		
