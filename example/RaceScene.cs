@@ -7,7 +7,7 @@ using UnityEngine;
 public class RaceScene
 {
 	public const float TrackRadius = 150f;
-	public const int Waypoints = 40;
+	public const int Waypoints = 80;
 
 	public IRDSLevelLoadVariables settings;
 	public IRDSManager manager;

@@ -183,8 +183,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			startTime = Time.time;
 		}
-		lap = newLap;
-		if (navigation.circuit ? lap > IRDSStatistics.GetTotalLaps() : navigation.currentWaypoint == count - 1)
+		// The lap shown stops at the last one when the race ends.
+		lap = Mathf.Min(newLap, IRDSStatistics.GetTotalLaps());
+		if (navigation.circuit ? newLap > lap : navigation.currentWaypoint == count - 1)
 		{
 			endRace = true;
 			totalTime = Time.time - IRDSStatistics.raceStartTime;

@@ -66,6 +66,9 @@ public class CameraAndRaceLineTests
 		Host.Run(1);
 		Assert.Null(scene.carCamera.target.root.GetComponent<IRDSCarControllInput>());
 		Assert.True(Vector3.Distance(introPosition, camera.position) > 1);
+		// The fly-through object travels along the track, waypoint after waypoint.
+		Vector3 flying = scene.carCamera.target.position;
+		Assert.True(Mathf.Atan2(flying.z, flying.x) > 0.5f && Mathf.Abs(new Vector2(flying.x, flying.z).magnitude - RaceScene.TrackRadius) < 10);
 
 		Input.SetKey(KeyCode.Space, true);
 		Host.Step(1);

@@ -274,7 +274,7 @@ public class HudAndSoundTests
 		Host.Run(0.3f);
 		Assert.Equal("2/4", scene.statistics.positionLabel.text);
 		Assert.Equal(new[] { "1.  Carla", "2.  Player" }, Standings(scene).Take(2).Select(t => t.text));
-		for (int w = 4; w <= 40; w += 4)
+		for (int w = 4; w <= RaceScene.Waypoints; w += 4)
 		{
 			Place(player, w);
 			Host.Step(1);
@@ -282,13 +282,14 @@ public class HudAndSoundTests
 		Host.Run(0.3f);
 		Assert.Equal("2/2", scene.statistics.carLapLabel.text);
 		Assert.Equal("1/4", scene.statistics.positionLabel.text);
-		for (int w = 44; w <= 80; w += 4)
+		for (int w = RaceScene.Waypoints + 4; w <= 2 * RaceScene.Waypoints; w += 4)
 		{
 			Place(player, w);
 			Host.Step(1);
 		}
 		Host.Run(0.3f);
 		Assert.True(player.GetEndRace());
+		Assert.Equal("2/2", scene.statistics.carLapLabel.text);
 		GUIText[] lines = Standings(scene);
 		Assert.Matches(@"^1\.  Player  00:\d\d:\d+$", lines[0].text);
 		Assert.All(lines.Skip(1), line => Assert.EndsWith("...", line.text));
@@ -305,9 +306,10 @@ public class HudAndSoundTests
 		StartRace();
 		IRDSCarControllerAI player = Car(scene), anna = Car(scene, "Anna");
 		// Anna finishes first; the player finishes later but ends further on.
-		for (int k = 1; k <= 33; k++)
+		int lap = RaceScene.Waypoints / 4;
+		for (int k = 1; k <= 3 * lap + 3; k++)
 		{
-			Place(anna, 4 * Mathf.Min(k, 31));
+			Place(anna, 4 * Mathf.Min(k, 3 * lap + 1));
 			Place(player, 4 * (k - 1));
 			Host.Step(1);
 		}
@@ -387,7 +389,7 @@ public class HudAndSoundTests
 		StartRace();
 		for (int i = 0; i < 15; i++)
 		{
-			Place(Car(scene), 10);
+			Place(Car(scene), RaceScene.Waypoints / 4);
 			Host.Step(1);
 		}
 		float scale = Screen.width / 1500f;
