@@ -868,8 +868,8 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempNav.SetManager (speedManager);
 					tempNav.lapCounterWidth = levelSettings.lapCounterWidth;
 
-					// AI cars are set with the car pilot and digital control flags false, unlike players, whose values
-					// come from their own settings.
+					// AI cars are set with the car pilot and digital control flags false, unlike
+					// players, whose values come from their own settings.
 					carInputs.SetCarPilot(false);
 						
 					if (!tempCarControlAI.isExternalCarPhysics) {
@@ -1968,8 +1968,8 @@ public class IRDSPlaceCars : MonoBehaviour
 	
 
 	/// <summary>
-	/// Spawns an obstacle that drives on the waypoints with the car pilot flag false. The hitMe argument is not
-	/// read here.
+	/// Spawns an obstacle that drives on the waypoints with the car pilot flag false. The hitMe
+	/// argument is not read here.
 	/// </summary>
 	public IRDSCarControllerAI AddNewObstacle(Object car, bool hitMe, Vector3 position, Vector3 rotation) {
 		

@@ -712,8 +712,8 @@ public class IRDSSoundController : MonoBehaviour
 	void blowOffValveSoundUpdate ()
     {
 		// The latch lets the blow-off play once per event. It re-arms only when the condition
-		// fails and throttlePos is nonzero. turboPSI and maxedRPM are zeroed on the drivetrain so the same state cannot
-		// trigger it again at once.
+		// fails and throttlePos is nonzero. turboPSI and maxedRPM are zeroed on the drivetrain so
+		// the same state cannot trigger it again at once.
 		if (drivetrain.turboPSI > drivetrain.psi / 2 && drivetrain.maxedRPM > drivetrain.RPM && drivetrain.maxedRPM > drivetrain.maxRPM / 1.05 && drivetrain.throttlePos < 0.8f && !blowOffValvePlayed) {
             if (!blowOffValveSource.isPlaying) {
                 // With turboPSI / psi at 0.9, the volume factor is 0.9 − 0.7 = 0.2. At or below 0.7 the
