@@ -38,6 +38,6 @@ namespace UnityEngine
 
 	public enum AudioRolloffMode
 	{
-		Logarithmic, Linear, Custom
+		Linear = 1
 	}
 }

@@ -7,12 +7,6 @@ namespace UnityEngine
 		public bool isTrigger;
 		public PhysicMaterial sharedMaterial;
 
-		public PhysicMaterial material
-		{
-			get { return sharedMaterial; }
-			set { sharedMaterial = value; }
-		}
-
 		public virtual Bounds bounds
 		{
 			get { return new Bounds(transform.position, Vector3.zero); }

@@ -21,12 +21,6 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
 		public Component GetComponent(Type type)
 		{
 			return gameObject.GetComponent(type);
@@ -52,16 +46,6 @@ namespace UnityEngine
 			return gameObject.GetComponentInChildren<T>();
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			gameObject.SendMessage(methodName, null, options);
-		}
-
 		public Rigidbody rigidbody
 		{
 			get { return gameObject.rigidbody; }
@@ -80,21 +64,6 @@ namespace UnityEngine
 		public GUIText guiText
 		{
 			get { return gameObject.guiText; }
-		}
-
-		public GUITexture guiTexture
-		{
-			get { return gameObject.guiTexture; }
-		}
-
-		public AudioSource audio
-		{
-			get { return gameObject.audio; }
-		}
-
-		public Collider collider
-		{
-			get { return gameObject.collider; }
 		}
 	}
 }

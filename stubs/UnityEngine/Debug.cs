@@ -1,20 +1,10 @@
-// Stand-in for the Unity engine: Debug (Log is silent, warnings and errors go to stderr, drawing does nothing).
+// Stand-in for the Unity engine: Debug (Log is silent, drawing does nothing).
 namespace UnityEngine
 {
 	public static class Debug
 	{
 		public static void Log(object message)
 		{
-		}
-
-		public static void LogWarning(object message)
-		{
-			System.Console.Error.WriteLine("Warning: " + message);
-		}
-
-		public static void LogError(object message)
-		{
-			System.Console.Error.WriteLine("Error: " + message);
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color)

@@ -19,6 +19,6 @@ namespace UnityEngine
 
 	public enum TextAlignment
 	{
-		Left, Center, Right
+		Left
 	}
 }

@@ -163,10 +163,5 @@ namespace UnityEngine
 		{
 			get { return GetComponent<AudioSource>(); }
 		}
-
-		public Collider collider
-		{
-			get { return GetComponent<Collider>(); }
-		}
 	}
 }

@@ -73,11 +73,6 @@ namespace UnityEngine
 			return keysDown.Contains(key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return keysUp.Contains(key);
-		}
-
 		public static bool anyKey
 		{
 			get { return keys.Count > 0; }
@@ -111,11 +106,6 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			return touchList[index];
-		}
-
-		public static Touch[] touches
-		{
-			get { return (Touch[])touchList.Clone(); }
 		}
 	}
 }

@@ -5,11 +5,6 @@ namespace UnityEngine
 	{
 		public int value { get; set; }
 
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.value;
-		}
-
 		public static implicit operator LayerMask(int intVal)
 		{
 			LayerMask mask = new LayerMask();

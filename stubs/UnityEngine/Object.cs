@@ -99,25 +99,15 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Clone(original, false, Vector3.zero, Quaternion.identity);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Clone(original, true, position, rotation);
-		}
-
-		static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
 		{
 			Component comp = original as Component;
 			GameObject source = comp != null ? comp.gameObject : (GameObject)original;
 			var map = new Dictionary<Object, Object>();
 			GameObject copy = CopyTree(source, null, map);
 			copy.name = source.name + "(Clone)";
-			copy.transform.position = placed ? position : source.transform.position;
-			copy.transform.rotation = placed ? rotation : source.transform.rotation;
+			copy.transform.position = position;
+			copy.transform.rotation = rotation;
 			foreach (var pair in map)
 			{
 				if (pair.Key is Component && !(pair.Key is Transform))

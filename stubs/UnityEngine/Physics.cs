@@ -21,11 +21,6 @@ namespace UnityEngine
 			return Host.components.OfType<Collider>().Where(c => c.enabled && !c.isTrigger && !(c is WheelCollider) && c.gameObject.activeInHierarchy).ToArray();
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
-		{
-			return Cast(origin, direction.normalized, maxDistance, null, out hitInfo);
-		}
-
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
 		{
 			return Cast(start, (end - start).normalized, (end - start).magnitude, null, out hitInfo);
@@ -137,11 +132,6 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return collider != null ? collider.transform : null; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider != null ? collider.attachedRigidbody : null; }
 		}
 	}
 }

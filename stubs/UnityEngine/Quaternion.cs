@@ -97,11 +97,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
-		}
-
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
 			Vector3 f = forward.normalized;
@@ -167,42 +162,6 @@ namespace UnityEngine
 			return dot > 1f - 1e-6f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			return Normalize(new Quaternion(
-				a.x + (sign * b.x - a.x) * t,
-				a.y + (sign * b.y - a.y) * t,
-				a.z + (sign * b.z - a.z) * t,
-				a.w + (sign * b.w - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			double dot = Dot(a, b);
-			float sign = 1f;
-			if (dot < 0.0)
-			{
-				dot = -dot;
-				sign = -1f;
-			}
-			if (dot > 0.9995)
-			{
-				return Lerp(a, b, t);
-			}
-			double theta = Math.Acos(dot);
-			double sinTheta = Math.Sin(theta);
-			float wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-			float wb = sign * (float)(Math.Sin(t * theta) / sinTheta);
-			return Normalize(new Quaternion(
-				wa * a.x + wb * b.x,
-				wa * a.y + wb * b.y,
-				wa * a.z + wb * b.z,
-				wa * a.w + wb * b.w));
-		}
-
 		static Quaternion Normalize(Quaternion q)
 		{
 			float n = (float)Math.Sqrt(Dot(q, q));
@@ -230,29 +189,9 @@ namespace UnityEngine
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
 
-		public static bool operator ==(Quaternion a, Quaternion b)
-		{
-			return Dot(a, b) > 1f - 1e-6f;
-		}
-
-		public static bool operator !=(Quaternion a, Quaternion b)
-		{
-			return !(a == b);
-		}
-
 		public bool Equals(Quaternion other)
 		{
 			return x == other.x && y == other.y && z == other.z && w == other.w;
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Quaternion q && Equals(q);
-		}
-
-		public override int GetHashCode()
-		{
-			return HashCode.Combine(x, y, z, w);
 		}
 
 		public override string ToString()

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Rect, as the scripts use it.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Rect
@@ -31,11 +29,6 @@ namespace UnityEngine
 		public bool Contains(Vector3 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 		}
 	}
 }

@@ -94,22 +94,10 @@ namespace UnityEngine
 			get { return children.Count; }
 		}
 
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
-		// A direct child by name, or a path of names "a/b".
+		// A direct child by name.
 		public Transform Find(string name)
 		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				t = t.children.Find(c => c.name == part);
-				if (t == null)
-					return null;
-			}
-			return t;
+			return children.Find(c => c.name == name);
 		}
 
 		public Transform FindChild(string name)

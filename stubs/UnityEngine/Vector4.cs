@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Vector4, as the scripts use it.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Vector4
@@ -19,10 +17,5 @@ namespace UnityEngine
 		}
 
 		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-		}
 	}
 }
