@@ -34,16 +34,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		}
 		IRDSWPManager track = (IRDSWPManager)FindObjectOfType(typeof(IRDSWPManager));
 		circuit = track == null || track.GR;
-		float nearestDistance = float.MaxValue;
-		for (int i = 0; i < waypoints.Count; i++)
-		{
-			float distance = (waypoints[i].position - transform.position).sqrMagnitude;
-			if (distance < nearestDistance)
-			{
-				nearestDistance = distance;
-				currentWaypoint = i;
-			}
-		}
+		currentWaypoint = Nearest(0, waypoints.Count - 1);
 		// The second half of a circuit lies behind the start line.
 		passedWaypoints = circuit && currentWaypoint > waypoints.Count / 2 ? currentWaypoint - waypoints.Count : currentWaypoint;
 	}
@@ -57,18 +48,7 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		}
 		// Only the waypoints around the current one are searched, so a car cannot jump across
 		// the track to a waypoint of another part of it.
-		int nearest = currentWaypoint;
-		float nearestDistance = float.MaxValue;
-		for (int i = -2; i <= 5; i++)
-		{
-			int w = Index(currentWaypoint + i);
-			float distance = (waypoints[w].position - transform.position).sqrMagnitude;
-			if (distance < nearestDistance)
-			{
-				nearestDistance = distance;
-				nearest = w;
-			}
-		}
+		int nearest = Nearest(currentWaypoint - 2, currentWaypoint + 5);
 		int step = nearest - currentWaypoint;
 		if (circuit && step > count / 2)
 		{
@@ -83,6 +63,24 @@ public class IRDSNavigateTWaypoints : MonoBehaviour
 		Vector3 next = waypoints[Index(currentWaypoint + 1)].position;
 		distanceToNext = (next - transform.position).magnitude;
 		wrongWay = rigidbody != null && rigidbody.velocity.sqrMagnitude > 1f && Vector3.Dot(rigidbody.velocity, next - waypoints[currentWaypoint].position) < 0;
+	}
+
+	//the waypoint nearest the car among first..last
+	int Nearest(int first, int last)
+	{
+		int nearest = currentWaypoint;
+		float nearestDistance = float.MaxValue;
+		for (int i = first; i <= last; i++)
+		{
+			int w = Index(i);
+			float distance = (waypoints[w].position - transform.position).sqrMagnitude;
+			if (distance < nearestDistance)
+			{
+				nearestDistance = distance;
+				nearest = w;
+			}
+		}
+		return nearest;
 	}
 
 	//wraps around a circuit, stops at the ends of a point to point track
