@@ -6,6 +6,7 @@ using System.Collections.Generic;
 /// the camera and the race line. The driver settings below are written by IRDSPlaceCars; no
 /// driving logic reads them here.
 /// </summary>
+[RequireComponent(typeof(IRDSCarControllInput))]
 public class IRDSCarControllerAI : MonoBehaviour
 {
 	//driver name
@@ -189,6 +190,10 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			endRace = true;
 			totalTime = Time.time - IRDSStatistics.raceStartTime;
+			if (GetCarInputs().GetSoundController())
+			{
+				carInputs.GetSoundController().raceEnded = true;
+			}
 		}
 	}
 }

@@ -1994,8 +1994,6 @@ public class IRDSPlaceCars : MonoBehaviour
 		tempObstacle.enabled = true;
 		
 		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
-		
-		speedManager.OpponentsVar.Add ( tempObstacle);
 
 		IRDSNavigateTWaypoints tempObstacleNavigation = tempObstacle.GetComponent<IRDSNavigateTWaypoints> ();
 		tempObstacleNavigation.enabled = true;

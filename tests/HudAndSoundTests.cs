@@ -219,10 +219,12 @@ public class HudAndSoundTests
 		{
 			new Sound.IRDSAudioClips { audio = Clip("horn"), loop = true, volume = 0.7f, onOffManualCtrl = true, onOffInput = "Horn", events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.None } },
 			new Sound.IRDSAudioClips { audio = Clip("bang"), isTimeInterval = true, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.Crash } },
+			new Sound.IRDSAudioClips { audio = Clip("win"), isTimeInterval = true, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.WinningRace } },
 		};
 		Host.Play();
-		Sound sound = Car(scene).GetComponent<Sound>();
-		Sound.IRDSAudioClips horn = sound.extraAudioClips[0], bang = sound.extraAudioClips[1];
+		IRDSCarControllerAI player = Car(scene);
+		Sound sound = player.GetComponent<Sound>();
+		Sound.IRDSAudioClips horn = sound.extraAudioClips[0], bang = sound.extraAudioClips[1], win = sound.extraAudioClips[2];
 		Host.Run(1.5f);
 		Input.SetButton("Horn", true);
 		Host.Step(1);
@@ -237,6 +239,16 @@ public class HudAndSoundTests
 		float played = Time.time;
 		Host.Step(5);
 		Assert.Equal(played, bang.lastTimePlayed);
+		// Over the finish of the last lap in first place.
+		StartRace();
+		for (int w = 4; w <= 2 * RaceScene.Waypoints; w += 4)
+		{
+			Place(player, w);
+			Host.Step(1);
+		}
+		Host.Run(0.3f);
+		Assert.True(player.GetEndRace());
+		Assert.True(win.lastTimePlayed > played);
 	}
 
 	[Fact]

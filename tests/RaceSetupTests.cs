@@ -99,6 +99,7 @@ public class RaceSetupTests
 		scene.settings.flag = flag;
 		scene.settings.flagInitialWaypoint = 5;
 		Host.Play();
+		Host.Run(3);
 
 		var flagAI = scene.manager.OpponentsVar.Single(c => c.hitObject);
 		Vector3 waypoint = GameObject.Find("WP5").transform.position;
@@ -227,8 +228,12 @@ public class RaceSetupTests
 		var obstacle = scene.placeCars.AddNewObstacle(scene.carPrefab, true, position, RaceScene.TrackRotation(1));
 		Assert.Equal(position, obstacle.transform.position);
 		Assert.False(obstacle.GetCarInputs().GetCarPilot());
-		Assert.Contains(obstacle, scene.manager.OpponentsVar);
+		Assert.Single(scene.manager.OpponentsVar, c => c == obstacle);
 		Host.Step(1);
+		// Removing another car afterwards takes it out of the race.
+		var ai = scene.manager.OpponentsVar[3];
+		Assert.True(scene.placeCars.RemoveCar(ai));
+		Assert.DoesNotContain(ai, scene.manager.OpponentsVar);
 	}
 
 	[Fact]

@@ -56,8 +56,14 @@ namespace UnityEngine
 			return c;
 		}
 
+		// Components that the type requires and the object lacks come first, as Unity adds them.
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (GetComponent(r.m_Type0) == null)
+					AddComponent(r.m_Type0);
+			}
 			Component c = Attach((Component)Activator.CreateInstance(type, true));
 			Serializer.FillDefaults(c);
 			if (Application.isPlaying && !isAsset && activeInHierarchy)
