@@ -172,8 +172,10 @@ public class RaceScene
 			wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.35f, i < 2 ? 1.3f : -1.3f);
 			input.allWheels[i] = wheel.AddComponent<IRDSWheel>();
 			input.allWheels[i].wheelPosition = positions[i];
+			// The new suspension's springs are stiffer than the default ones: the car keeps its grid slot's height.
 			input.allWheels[i].oldSuspension = false;
 			input.allWheels[i].handBrakeFrictionTorque = i < 2 ? 0 : 4000;
+			input.allWheels[i].maxSteeringAngle = i < 2 ? 28 : 0;
 			input.allWheels[i].tireModel = new GameObject("Tire");
 			input.allWheels[i].tireModel.transform.parent = wheel.transform;
 			input.allWheels[i].tireModel.transform.localPosition = Vector3.zero;

@@ -298,6 +298,25 @@ public class CarPhysicsTests
 	}
 
 	[Fact]
+	public void DefaultSuspensionRestsTheCarOnItsSpringsAndDrivesOnTheThrottle()
+	{
+		var car = Play(s =>
+		{
+			foreach (IRDSWheel w in s.carPrefab.GetComponent<IRDSCarControllInput>().allWheels)
+				w.oldSuspension = true;
+		});
+		Host.Run(1.5f);
+		float height = car.transform.position.y;
+		Host.Run(0.5f);
+		Assert.Equal(height, car.transform.position.y, 0.01f);
+		Assert.InRange(GameObject.Find("Slot0").transform.position.y - height, 0f, 0.5f);
+		Vector3 start = car.transform.position;
+		Input.SetKey(KeyCode.UpArrow, true);
+		Host.Run(3);
+		Assert.True(Vector3.Dot(car.transform.position - start, car.transform.forward) > 5f);
+	}
+
+	[Fact]
 	public void AirborneWheelsSpinFreelyUnderDriveFrictionAndBrakes()
 	{
 		var car = Play();

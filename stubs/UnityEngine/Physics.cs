@@ -76,9 +76,11 @@ namespace UnityEngine
 			return normal != Vector3.zero;
 		}
 
-		// One fixed step: bodies move, then OnCollisionEnter for pairs of colliders that start to overlap.
+		// One fixed step: wheels push their bodies, bodies move, then OnCollisionEnter for pairs of colliders that start to overlap.
 		internal static void Simulate(float dt)
 		{
+			foreach (WheelCollider wheel in Host.components.OfType<WheelCollider>().Where(w => w.enabled && w.gameObject.activeInHierarchy).ToArray())
+				wheel.Suspend();
 			foreach (Rigidbody body in Host.components.OfType<Rigidbody>().Where(b => b.gameObject.activeInHierarchy).ToArray())
 				body.Integrate(dt);
 			Collider[] all = Colliders();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WheelCollider, which only finds the ground (the scripts apply the forces).
+// Stand-in for the Unity engine: WheelCollider, which finds the ground and pushes its body up with its spring and damper (no friction).
 namespace UnityEngine
 {
 	public class WheelCollider : Collider
@@ -26,23 +26,35 @@ namespace UnityEngine
 			get { return (radius + suspensionDistance) * transform.lossyScale.y; }
 		}
 
-		// The nearest collider straight below the centre within radius + suspension distance; the force is the spring's.
+		// The nearest collider straight below the centre within radius + suspension distance; the force is the
+		// spring's, its damper taking the compression's change since the last physics step.
 		public bool GetGroundHit(out WheelHit hit)
 		{
+			return Contact(out hit, out _);
+		}
+
+		bool Contact(out WheelHit hit, out float compression)
+		{
 			hit = new WheelHit();
+			compression = 0f;
 			if (!Physics.Cast(transform.TransformPoint(center), -transform.up, Reach, attachedRigidbody, out RaycastHit ray))
-			{
-				lastCompression = 0f;
 				return false;
-			}
-			float compression = Reach - ray.distance;
+			compression = Reach - ray.distance;
 			float speed = (compression - lastCompression) / Time.fixedDeltaTime;
-			lastCompression = compression;
 			hit.point = ray.point;
 			hit.normal = ray.normal;
 			hit.collider = ray.collider;
 			hit.force = Mathf.Max(0f, suspensionSpring.spring * compression + suspensionSpring.damper * speed);
 			return true;
+		}
+
+		// Each physics step, before the bodies move: a grounded wheel pushes its body along its up axis at the contact.
+		internal void Suspend()
+		{
+			Rigidbody body = attachedRigidbody;
+			if (Contact(out WheelHit hit, out float compression) && body != null)
+				body.AddForceAtPosition(transform.up * hit.force, hit.point);
+			lastCompression = compression;
 		}
 	}
 
