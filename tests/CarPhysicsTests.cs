@@ -312,8 +312,11 @@ public class CarPhysicsTests
 		Assert.InRange(GameObject.Find("Slot0").transform.position.y - height, 0f, 0.5f);
 		Vector3 start = car.transform.position;
 		Input.SetKey(KeyCode.UpArrow, true);
-		Host.Run(3);
+		Host.Run(6);
 		Assert.True(Vector3.Dot(car.transform.position - start, car.transform.forward) > 5f);
+		Assert.True(car.transform.up.y > 0.9f);
+		Assert.InRange(car.transform.position.y - GameObject.Find("Slot0").transform.position.y, -0.5f, 0.5f);
+		Assert.True(car.GetCarSpeed() * 3.6f > 80f);
 	}
 
 	[Fact]

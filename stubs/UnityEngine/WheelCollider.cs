@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: WheelCollider, which finds the ground and pushes its body up with its spring and damper (no friction).
+// Stand-in for the Unity engine: WheelCollider, which finds the ground and pushes its body up with its spring and damper, and
+// past the suspension's full travel with a stiff stop (no friction).
 namespace UnityEngine
 {
 	public class WheelCollider : Collider
@@ -27,7 +28,7 @@ namespace UnityEngine
 		}
 
 		// The nearest collider straight below the centre within radius + suspension distance; the force is the
-		// spring's, its damper taking the compression's change since the last physics step.
+		// spring's, its damper taking the compression's change since the last physics step, plus the stop's.
 		public bool GetGroundHit(out WheelHit hit)
 		{
 			return Contact(out hit, out _);
@@ -45,6 +46,10 @@ namespace UnityEngine
 			hit.normal = ray.normal;
 			hit.collider = ray.collider;
 			hit.force = Mathf.Max(0f, suspensionSpring.spring * compression + suspensionSpring.damper * speed);
+			// Past the full travel a stiff, damped stop holds the body up, as a contact would.
+			float past = compression - suspensionDistance * transform.lossyScale.y, step = Time.fixedDeltaTime;
+			if (past > 0f && attachedRigidbody != null)
+				hit.force += Mathf.Max(0f, attachedRigidbody.mass * (0.1f * past / (step * step) + 0.25f * speed / step));
 			return true;
 		}
 
