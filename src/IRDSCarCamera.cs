@@ -400,7 +400,8 @@ public class IRDSCarCamera : MonoBehaviour {
 			// zoomFactorMax.
 			float zoom = 1.0f - Mathf.Clamp01(target.transform.InverseTransformPoint(camera.transform.position).magnitude / zoomingDistance);
 			camera.fieldOfView = Mathf.Lerp(zoomFactorMin, zoomFactorMax, zoom);
-			NavigateToRoadpoints();
+			if (roadCamPoints != null)
+				NavigateToRoadpoints();
 			transform.LookAt(target);
 			return;
 		}
@@ -520,7 +521,7 @@ public class IRDSCarCamera : MonoBehaviour {
 				// Subtracting (0, -height, 0) raises the line start by height above the target.
 				Vector3 lineStart = target.transform.position - new Vector3(0, -height, 0);
 				RaycastHit hit;
-				if (Physics.Linecast(lineStart, transform.position, out hit) && hit.transform != target)
+				if (Physics.Linecast(lineStart, transform.position, out hit, obstructionLayers) && hit.transform != target)
 				{
 					count += Time.deltaTime;
 					// A hit has to persist briefly before correcting, and count resets on any
@@ -789,8 +790,9 @@ public class IRDSCarCamera : MonoBehaviour {
 				return target;
 			}
 			
-			// Cycles through view slots, skipping empty ones; this does not end if the current car
-			// has no views at all.
+			// Cycles through view slots, skipping empty ones, once round at most; a car with no
+			// views at all keeps the current target.
+			int tries = 0;
 			do
 			{
 				if (currentView < cameraPositions.GetLength(1) - 1)
@@ -798,7 +800,9 @@ public class IRDSCarCamera : MonoBehaviour {
 				else
 					currentView = 0;
 			}
-			while (!cameraPositions[currentTargetIndex, currentView]);
+			while (!cameraPositions[currentTargetIndex, currentView] && ++tries < cameraPositions.GetLength(1));
+			if (!cameraPositions[currentTargetIndex, currentView])
+				return target;
 			
 			// Exterior views follow the car itself; all other views target their own mounted
 			// transform.

@@ -342,7 +342,7 @@ public class IRDSCarControllInput : MonoBehaviour {
         void Start()
 
         {
-        if (allWheels == null) {
+        if (allWheels == null || allWheels.Length == 0) {
             allWheels = myTransform.GetComponentsInChildren<IRDSWheel>();
         }
         if (soundController == null) {
@@ -352,7 +352,7 @@ public class IRDSCarControllInput : MonoBehaviour {
             if (drivetrain)
             {       
             //Find components if there are null
-            if (wings == null) {
+            if (wings == null || wings.Length == 0) {
                      wings = GetComponents<IRDSWing>();
             }
              if (carVisuals == null) {
@@ -361,7 +361,7 @@ public class IRDSCarControllInput : MonoBehaviour {
              if (airResistance == null) {
                 airResistance = GetComponent<IRDSAerodynamicResistance>();
              }
-             if (antirollbars == null) {
+             if (antirollbars == null || antirollbars.Length == 0) {
                 antirollbars = GetComponents<IRDSAntiRollBar>();
              }
             if (carDamage == null) {
@@ -540,6 +540,7 @@ public class IRDSCarControllInput : MonoBehaviour {
            
             
             float angle = 0;
+            slipVelo = 0;
             int iTer = 0;
             float clampedSteer = SteerHelp(innerSteerInput);
             bool isSkid = false;
@@ -551,8 +552,6 @@ public class IRDSCarControllInput : MonoBehaviour {
                 allWheels[i].brakeInput = innerBrakeInput;
                 allWheels[i].handBrakeInput = innerBrakeInput2;
                 allWheels[i].steerInput = Mathf.Clamp(clampedSteer, -1, 1);
-                // slipVelo is never reset, so it keeps growing across frames before the divide
-                // below.
                 slipVelo += allWheels[i].slipVelo;
                 // Only a materialFriction of exactly 1 counts as on the track. Other surfaces
                 // leave the wheel off-track and it can't trigger skid sound.

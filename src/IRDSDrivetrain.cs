@@ -642,11 +642,13 @@ public class IRDSDrivetrain : MonoBehaviour {
 	            }else if (gear != gearWanted){
 	                gear = gearWanted;
 	                lastTimeShifted = Time.time;
-	                //shifted go back to idle default condition
-	            	shiftingUp = false;
-	            	shiftingDown = false;
 	            }
 	        }	
+	    }
+	    //shifted go back to idle default condition, also when the shift ends in neutral
+	    if (gear == gearWanted){
+	        shiftingUp = false;
+	        shiftingDown = false;
 	    }
 		if (autoHeel_ToeBrakeTech)
 		{

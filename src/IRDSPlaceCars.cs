@@ -951,7 +951,7 @@ public class IRDSPlaceCars : MonoBehaviour
 												foreach (string s2 in levelSettings.shaderColorPropertyName) {
 													if (levelSettings.assignCarsToAIDrivers) {
 														r.materials [materialCounter].SetColor (s2, levelSettings.carsDrivers [initCounts].carColor);
-													} else {
+													} else if (levelSettings.carAiColors.Length > initCounts) {
 														// The AI colour comes from carAiColors at the same
 														// index as the driver name.
 														r.materials [materialCounter].SetColor (s2, levelSettings.carAiColors [initCounts]);
@@ -960,7 +960,7 @@ public class IRDSPlaceCars : MonoBehaviour
 											} else {
 												if (levelSettings.assignCarsToAIDrivers) {
 													r.materials [materialCounter].SetColor ("_Color", levelSettings.carsDrivers [initCounts].carColor);
-												} else if (levelSettings.carAiColors.Length != 0) {
+												} else if (levelSettings.carAiColors.Length > initCounts) {
 													r.materials [materialCounter].SetColor ("_Color", levelSettings.carAiColors [initCounts]);
 												}
 											}
@@ -1339,7 +1339,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			levelSettings.levelOfAICarsMax = driverSettings.Length - 1;
 		}
 
-		int randomLevel = Random.Range (levelSettings.levelOfAICarsMin, levelSettings.levelOfAICarsMax);
+		int randomLevel = Random.Range (levelSettings.levelOfAICarsMin, levelSettings.levelOfAICarsMax + 1);
 		
 		AIDriver.aM = Random.Range (driverSettings [randomLevel].AggressivenessOnBrakeMin, driverSettings [randomLevel].AggressivenessOnBrakeMax);
 		AIDriver.am = Random.Range (driverSettings [randomLevel].speedSteeringFactorMin, driverSettings [randomLevel].speedSteeringFactorMax);
@@ -1754,7 +1754,6 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		IRDSCarControllInput AIDriverInput = AIDriver.GetComponent<IRDSCarControllInput> ();
 		AIDriverInput.SetCarPilot(false);
-		AIDriver.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
 
 		AIDriver.enabled = true;
 		
@@ -1766,6 +1765,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		if (!AIDriver.isExternalCarPhysics) {
 			AIDriverInput.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
+			AIDriver.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
 			// Gear 2 is both set and requested, so the drivetrain does not shift away from it at
 			// once.
 			AIDriverInput.GetDrivetrain().SetGear(2);
@@ -2053,12 +2053,12 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		IRDSWPManager wayPointsScript = transform.root.GetComponentInChildren<IRDSWPManager>();
 
-		// If every slot is already used, lastGridPosition keeps its old value and the range check
-		// below decides.
+		// If every slot is already used, lastGridPosition stays past the last slot and the range
+		// check below refuses the car. The slot is marked used once the car is placed.
+		lastGridPosition = usedGridPosition.Length;
 		for (int i = 0; i < usedGridPosition.Length; i++) {
 			if (!usedGridPosition [i]) {
 				lastGridPosition = i;
-				usedGridPosition [i] = true;
 				break;
 			}
 		}
@@ -2114,6 +2114,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					newAIRacer.aL = pitNumber;
 					newAIRacer.myGridPosition = lastGridPosition;
+					usedGridPosition [lastGridPosition] = true;
 					lastGridPosition++;
 					pitNumber++;
 
@@ -2155,7 +2156,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			if (car.GetInstanceID() != opponent.GetInstanceID()) {
 			
-				flag = opponent.Bz.Remove(car);
+				flag |= opponent.Bz.Remove(car);
 
 				Debug.Log(flag);
 
@@ -2178,8 +2179,8 @@ public class IRDSPlaceCars : MonoBehaviour
 			stadistics.RemoveOpponent (car);
 		}
 
-		// The grid slot and pit counters are only released when the removal from the opponent
-		// lists reported success.
+		// The grid slot and pit counters are only released when the car was in another car's
+		// opponent list.
 		if (flag) {
 			lastGridPosition--;
 			pitNumber--;

@@ -507,8 +507,8 @@ public class IRDSPlayerControls : MonoBehaviour {
 		if(!throttleRawInput.analogRawInputs){
 			// Moves throttleTimer toward throttleWanted at a rate proportional to the remaining
 			// gap. This is an exponential approach with time constant targetThrottleTime. When the
-			// gap is exactly 0 the divisor is infinite and the step is 0. Note that throttleinput
-			// below is fed from throttleWanted, not from this timer.
+			// gap is exactly 0 the divisor is infinite and the step is 0. Without raw input
+			// filtering, throttleInput below is fed from throttleWanted, not from this timer.
 			cd.throttleTimer += Time.deltaTime/(targetThrottleTime/(cd.throttleWanted-cd.throttleTimer));
 		}else{
 			throttleRawInput.LowPassFilterFactor = throttleRawInput.updateInterval / throttleRawInput.LowPassKernelWidthInSeconds;
@@ -601,7 +601,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		if(!IRcci.auto1)
 			IRcci.innerBrakeInput = cd.brakeWanted;
 		if(!IRcci.auto3)
-			IRcci.throttleInput = cd.throttleWanted;
+			IRcci.throttleInput = throttleRawInput.analogRawInputs ? cd.throttleTimer : cd.throttleWanted;
 		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
 		float chInput = 0;
 		if(!clutchRawInput.analogRawInputs){
@@ -617,9 +617,8 @@ public class IRDSPlayerControls : MonoBehaviour {
 		// The pedal axis is scaled by the ramped clutchInput, so either one can disengage the
 		// clutch.
 		IRcci.inputClutch = Mathf.Clamp01(chInput*clutchInput);
-		// GetButton is true on every frame the button is held, so the siren toggles once per frame
-		// while it is held.
-		if(Input.GetButton(activateSirenButton)){
+		// The siren toggles once per press of the button.
+		if(Input.GetButtonDown(activateSirenButton)){
 				if(IRcci.activatePoliceSiren){
 					IRcci.activatePoliceSiren = false;
 				}else{
@@ -1191,12 +1190,12 @@ public class IRDSPlayerControls : MonoBehaviour {
 			Color oldGuiColor = GUI.color;
 			IRDSMobileControlers layout = mobileControls[mobileControlSelected];
 			if(layout.mobileType == MobileType.TouchSteering){
-				float sectorWidth = Screen.width * layout.touchSteeringSectorSize.x;
-				float sectorHeight = Screen.height * layout.touchSteeringSectorSize.y;
+				float sectorWidth = layout.touchSteeringSectorSize.x;
+				float sectorHeight = layout.touchSteeringSectorSize.y;
 				// The sector rectangle is rebuilt here each GUI pass, and CarControllerMobile
 				// reads it. Touch steering therefore depends on OnGUI having run at least once.
-				// The sector size fields are fractions of the screen, clamped so the sector stays
-				// on screen.
+				// The sector position is a fraction of the screen and its size is in pixels, as for
+				// the buttons; the position is clamped so the sector stays on screen.
 				layout.rTouchStrSector = new Rect(Mathf.Clamp(Screen.width * layout.touchSteeringSectorPos.x, 0, Screen.width - sectorWidth), Mathf.Clamp(Screen.height * layout.touchSteeringSectorPos.y, 0, Screen.height - sectorHeight), sectorWidth, sectorHeight);
 				if(layout.testSector)
 					GUI.DrawTexture(layout.rTouchStrSector, layout.touchSteering);

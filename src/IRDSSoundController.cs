@@ -543,11 +543,11 @@ public class IRDSSoundController : MonoBehaviour
 			// force gives an infinite or NaN term, and the code after the loop deals with that.
 			tiresForce += (w.Fx + w.Fy)/2/w.GetNormalForce();
 			// A bump needs |compresionRatio| above 2 and at least timeBetweenBumps seconds since
-			// that wheel's last bump. Volume is ratio / 10 clamped to 0..1, so a ratio of 5 gives
-			// 0.5.
+			// that wheel's last bump. Volume is |ratio| / 10 clamped to 0..1, so a ratio of 5 or -5
+			// gives 0.5.
 			if (tireBump && Mathf.Abs (w.compresionRatio) > 2f && Time.time - lastTireBumpTime [i] > timeBetweenBumps) {
 				lastTireBumpTime [i] = Time.time;
-				tireBumpSource [i].volume = masterVolume * Mathf.Clamp01 (w.compresionRatio / 10f) * tireBumpVolumeMultiplier;
+				tireBumpSource [i].volume = masterVolume * Mathf.Clamp01 (Mathf.Abs (w.compresionRatio) / 10f) * tireBumpVolumeMultiplier;
 				tireBumpSource[i].PlayOneShot(tireBump);
 			}
 
@@ -842,13 +842,13 @@ public class IRDSSoundController : MonoBehaviour
 				
 			case IRDSAudioVolumeOptions.RpmDependent :
 				if (drivetrain){
-					extraAudioClips [i].source.volume = masterVolume * extraAudioClips [i].minVol + extraAudioClips [i].maxVol * drivetrain.RPM / drivetrain.maxRPM;
+					extraAudioClips [i].source.volume = masterVolume * (extraAudioClips [i].minVol + extraAudioClips [i].maxVol * drivetrain.RPM / drivetrain.maxRPM);
 				}
 				break;
 
 			case IRDSAudioVolumeOptions.SpeedDependent :
 				if (carInput.GetCarSpeed () > extraAudioClips [i].volMinSpeed) {
-					extraAudioClips [i].source.volume = masterVolume * extraAudioClips [i].minVol + extraAudioClips [i].maxVol * (carInput.GetCarSpeed () / extraAudioClips [i].volMaxSpeed);
+					extraAudioClips [i].source.volume = masterVolume * (extraAudioClips [i].minVol + extraAudioClips [i].maxVol * (carInput.GetCarSpeed () / extraAudioClips [i].volMaxSpeed));
 				} else {
                     extraAudioClips[i].source.volume = 0f;
                 }
@@ -1068,7 +1068,7 @@ public class IRDSSoundController : MonoBehaviour
 
 			// The curve volume multiplies whatever the volume option above produced. The source
 			// plays only while RPM is nonzero and stops when RPM is 0.
-			if (extraAudioClips [i].useCurves && extraAudioClips [i].engineDependent) {
+			if (drivetrain && extraAudioClips [i].useCurves && extraAudioClips [i].engineDependent) {
 				extraAudioClips [i].source.volume *= extraAudioClips[i].rpmVol.Evaluate (drivetrain.RPM) * extraAudioClips[i].throttleVol.Evaluate (drivetrain.throttlePos);
 				extraAudioClips [i].source.pitch = extraAudioClips[i].rpmPitch.Evaluate (drivetrain.RPM);
 

@@ -291,13 +291,14 @@ public class IRDSStatistics : MonoBehaviour
         }
     }
     /// <summary>
-    /// Always removes the last driver GUI, so the two lists stay the same length; the icons are
-    /// re-paired by index on the next draw.
+    /// Removes the last driver GUI when the car was listed, so the two lists stay the same length;
+    /// the icons are re-paired by index on the next draw.
     /// </summary>
     public bool RemoveOpponent(IRDSCarControllerAI Opp)
     {
         bool rem = opponents.Remove(Opp);
-        RemoveOpponentVars();
+        if (rem)
+            RemoveOpponentVars();
         return (rem);
     }
     public int GetCarPosition(IRDSCarControllerAI carToFind)
@@ -1270,15 +1271,15 @@ public class IRDSStatistics : MonoBehaviour
 
         if (days == 0)
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}", minutes, seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:000}", minutes, seconds2, seconds, parts);
         }
         if (minutes == 0)
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}", seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:000}", seconds2, seconds, parts);
         }
         else
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:00}", days, minutes, seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:000}", days, minutes, seconds2, seconds, parts);
         }
     }
 

@@ -309,9 +309,12 @@ public class IRDSWheel : MonoBehaviour {
 		        public void SetBCoefficients(float[] coef){//set B coeficients
 		            // Arrays shorter than 13 (B) or 15 (A) are ignored. coef must not be longer
 		            // than the current array. While playing, Start reapplies the warm-up set-up
-		            // before the copy, so it works on the previous contents.
+		            // after the copy, so it works on the new contents.
 		            if (this.bCoefficients.Length < 13) {
 		                this.bCoefficients = new float[13];
+		            }
+		            if (coef.Length >= 13) {
+		                System.Array.Copy(coef, this.bCoefficients, coef.Length);
 		            }
 		            if (Application.isPlaying) {
 		                if (coef.Length >= 13) {
@@ -319,23 +322,20 @@ public class IRDSWheel : MonoBehaviour {
 		                    this.Start();
 		                }
 		            }
-		            if (coef.Length >= 13) {
-		                System.Array.Copy(coef, this.bCoefficients, coef.Length);
-		            }
 		        }
 		
 		        public void SetACoefficients(float[] coef){//set A coeficients
 		            if (this.aCoefficients.Length < 15) {
 		                this.aCoefficients = new float[15];
 		            }
+		            if (coef.Length >= 15) {
+		                System.Array.Copy(coef, this.aCoefficients, coef.Length);
+		            }
 		            if (Application.isPlaying) {
 		                if (coef.Length >= 15) {
 		                    this.originala2 = coef[2];
 		                    this.Start();
 		                }
-		            }
-		            if (coef.Length >= 15) {
-		                System.Array.Copy(coef, this.aCoefficients, coef.Length);
 		            }
 		        }
 		        public void SetCCoefficients(float[] coef){//set C coeficients    
@@ -813,8 +813,8 @@ public class IRDSWheel : MonoBehaviour {
         if (this.wearEnabled) {//check if wear is enabled
             // Warm-up starts with a2, b2 and the peak slips 10% lower. b2 1688 becomes 1519.2, and
             // tyreWarmb2 is 168.8.
-            this.bCoefficients[2] = this.bCoefficients[2] - this.originalb2 * 0.1f;
-            this.aCoefficients[2] = this.aCoefficients[2] - this.originala2 * 0.1f;
+            this.bCoefficients[2] = this.originalb2 * 0.9f;
+            this.aCoefficients[2] = this.originala2 * 0.9f;
             this.tyreWarmb2 = this.originalb2 - this.bCoefficients[2];
             this.maxSlipLower = this.maxSlipRatio;
             this.maxAngleLower = this.maxSlipAngle;
@@ -1525,19 +1525,20 @@ public class IRDSWheel : MonoBehaviour {
     //update max slip values based on the current normal force
     private void UpdateMaxSlips() {
         // Maps the load onto the 100-entry tables built by InitSlipMaxima. Each entry spans
-        // springStiffness/100 N, so 2943 N with stiffness 5886 gives index 50.
+        // springStiffness/100 N, so 2943 N with stiffness 5886 gives ssA 50, on entry 49, the
+        // peaks at 50 steps.
         int ssA = (int)((normalForce * slipA.Length) / springStiffness);
         if (ssA == 0) {
             this.maxSlipRatio = this.slipR[0];
             this.maxSlipAngle = this.slipA[0];
-        } else if (ssA > this.slipA.Length - 2) {
+        } else if (ssA > this.slipA.Length - 1) {
             maxSlipRatio = this.slipR[this.slipA.Length - 1];
             this.maxSlipAngle = this.slipA[this.slipA.Length - 1];
         } else {
-            this.maxSlipRatio = Mathf.Lerp(this.slipR[ssA], this.slipR[ssA + 1],
-                (this.normalForce - ssA * this.springStiffness / this.slipA.Length) / ((ssA + 1) * this.springStiffness / this.slipA.Length));
-            this.maxSlipAngle = Mathf.Lerp(this.slipA[ssA], this.slipA[ssA + 1],
-                (this.normalForce - ssA * this.springStiffness / this.slipA.Length) / ((ssA + 1) * this.springStiffness / this.slipA.Length));
+            this.maxSlipRatio = Mathf.Lerp(this.slipR[ssA - 1], this.slipR[ssA],
+                (this.normalForce - ssA * this.springStiffness / this.slipA.Length) / (this.springStiffness / this.slipA.Length));
+            this.maxSlipAngle = Mathf.Lerp(this.slipA[ssA - 1], this.slipA[ssA],
+                (this.normalForce - ssA * this.springStiffness / this.slipA.Length) / (this.springStiffness / this.slipA.Length));
         }
         // The wear code rescales maxSlipRatio/maxSlipAngle from these lower values, so the worn
         // limits follow the current load.

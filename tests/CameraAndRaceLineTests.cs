@@ -158,6 +158,15 @@ public class CameraAndRaceLineTests
 		scene.carCamera.changeTarget();
 		Host.Run(3);
 		AssertFollows(camera, IRDSStatistics.GetCurrentCar().transform, 6, 2);
+
+		// Changing the view of a car that has no views keeps the target.
+		IRDSCarControllInput current = IRDSStatistics.GetCurrentCar().GetCarInputs();
+		foreach (IRDSCameraPosition view in current.GetComponentsInChildren<IRDSCameraPosition>())
+			Object.Destroy(view.gameObject);
+		scene.carCamera.AddOpponent(current); // the camera takes the cars' views again
+		Transform target = scene.carCamera.GetTarget();
+		Assert.True(System.Threading.Tasks.Task.Run(() => scene.carCamera.changeView()).Wait(2000));
+		Assert.Same(target, scene.carCamera.GetTarget());
 	}
 
 	[Fact]
@@ -200,7 +209,7 @@ public class CameraAndRaceLineTests
 		Assert.Equal(3, cycle.Distinct().Count());
 		Assert.DoesNotContain(removed, cycle);
 
-		// A car without a drivetrain is refused; it has a view so that taking it would not hang changeView.
+		// A car without a drivetrain is refused, though it has a view for the camera.
 		GameObject trailer = new GameObject("Trailer");
 		IRDSCarControllInput noDrivetrain = trailer.AddComponent<IRDSCarControllInput>();
 		noDrivetrain.enabled = false;

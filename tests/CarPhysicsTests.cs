@@ -56,6 +56,7 @@ public class CarPhysicsTests
 			prefab.gravityCenter.localPosition = new Vector3(0, 0.4f, 0.3f);
 			foreach (IRDSWheel w in prefab.allWheels)
 				w.wheelPosition = "";
+			prefab.allWheels = new IRDSWheel[0]; // left empty: Start finds the wheels
 		});
 		Assert.Equal(new[] { "FL", "FR", "RL", "RR" }, car.allWheels.Select(w => w.wheelPosition));
 		// Front axle 1.0 m and rear axle 1.6 m from the centre of gravity.
@@ -399,6 +400,18 @@ public class CarPhysicsTests
 		Host.Run(2f);
 		Assert.Equal(1200 * 0.001f / 1.3f, left.longitudinalGrip, 4);
 		Assert.Equal(1688 * 0.001f / 1.3f, right.longitudinalGrip, 4);
+
+		// With tyre wear, setting the A coefficients restarts the warm-up: the new a2 and the
+		// original b2 start 10 % lower, however often it is called.
+		IRDSWheel rear = Wheel(car, "RL");
+		rear.wearEnabled = true;
+		float b2 = rear.GetBCoefficients()[2];
+		float[] a = (float[])rear.GetACoefficients().Clone();
+		a[2] = 1000;
+		rear.SetACoefficients(a);
+		rear.SetACoefficients(a);
+		Assert.Equal(900, rear.GetACoefficients()[2], 3);
+		Assert.Equal(0.9f * b2, rear.GetBCoefficients()[2], 3);
 	}
 
 	[Fact]

@@ -220,6 +220,8 @@ public class HudAndSoundTests
 			new Sound.IRDSAudioClips { audio = Clip("horn"), loop = true, volume = 0.7f, onOffManualCtrl = true, onOffInput = "Horn", events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.None } },
 			new Sound.IRDSAudioClips { audio = Clip("bang"), isTimeInterval = true, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.Crash } },
 			new Sound.IRDSAudioClips { audio = Clip("win"), isTimeInterval = true, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.WinningRace } },
+			new Sound.IRDSAudioClips { audio = Clip("rpm"), volOpt = Sound.IRDSAudioVolumeOptions.RpmDependent, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.None } },
+			new Sound.IRDSAudioClips { audio = Clip("speed"), volOpt = Sound.IRDSAudioVolumeOptions.SpeedDependent, events = new List<Sound.IRDSAudioEvents> { Sound.IRDSAudioEvents.None } },
 		};
 		Host.Play();
 		IRDSCarControllerAI player = Car(scene);
@@ -249,6 +251,13 @@ public class HudAndSoundTests
 		Host.Run(0.3f);
 		Assert.True(player.GetEndRace());
 		Assert.True(win.lastTimePlayed > played);
+		// The master volume scales the whole of the rpm and speed dependent volumes.
+		sound.masterVolume = 0.5f;
+		player.rigidbody.velocity = player.transform.forward * 10;
+		Host.Step(1);
+		IRDSDrivetrain engine = player.GetCarInputs().GetDrivetrain();
+		Assert.Equal(0.5f * (1 + engine.RPM / engine.maxRPM), sound.extraAudioClips[3].source.volume, 4);
+		Assert.Equal(0.5f * (1 + player.GetCarInputs().GetCarSpeed() / 100), sound.extraAudioClips[4].source.volume, 4);
 	}
 
 	[Fact]
@@ -261,6 +270,12 @@ public class HudAndSoundTests
 		Assert.Equal("1/2", scene.statistics.carLapLabel.text);
 		Assert.Matches(@"^Lap time: 00:00:\d\d\d$", scene.statistics.lapTimeLabel.text);
 		Assert.StartsWith("1.  Player", Standings(scene)[0].text);
+		// Removing a car that the HUD no longer lists keeps one standings line per car.
+		IRDSCarControllerAI anna = Car(scene, "Anna");
+		Assert.True(scene.statistics.RemoveOpponent(anna));
+		Assert.False(scene.statistics.RemoveOpponent(anna));
+		Host.Step(1);
+		Assert.Equal(3, Standings(scene).Length);
 	}
 
 	[Fact]

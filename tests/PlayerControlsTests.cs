@@ -191,15 +191,22 @@ public class PlayerControlsTests
 		Host.Step(10);
 		Assert.Equal(0.4f, car.inputClutch, Tol);
 		Assert.Equal(3, car.GetDrivetrain().gearWanted);
+		// Holding the siren button toggles the siren once.
+		Input.SetButton("Siren", true);
+		Host.Step(2);
+		Assert.True(car.activatePoliceSiren);
 	}
 
 	[Fact]
-	public void RawSteeringIsLowPassFilteredAndHeldInsideTheDeadZone()
+	public void RawSteeringAndThrottleAreLowPassFilteredAndHeldInsideTheDeadZone()
 	{
 		RaceScene scene = RaceScene.Build();
 		IRDSControlAsigment controls = scene.settings.controlAsigments;
 		controls.controlType = IRDSPlayerControls.ControlType.Analogue;
 		controls.steerRawInput = new IRDSPlayerControls.IRDSAnalogueRawInputs { analogRawInputs = true, updateInterval = 0.5f, deadZone = 0.2f, sensitivity = 0.5f };
+		controls.throttleRawInput = new IRDSPlayerControls.IRDSAnalogueRawInputs { analogRawInputs = true, updateInterval = 0.5f, deadZone = 0.2f, sensitivity = 0.5f };
+		Input.SetAxis("Vertical1", 1f); // the throttle pedal floored, the brake pedal released
+		Input.SetAxis("Vertical2", -1f);
 		Host.Play();
 		Host.Step(1);
 		IRDSCarControllInput car = Player(scene);
@@ -215,6 +222,15 @@ public class PlayerControlsTests
 		Assert.Equal(0.0625f, Steer(0f), Tol);
 		Assert.Equal(0.0625f, Steer(0f), Tol);
 		Assert.Equal(-0.140625f, Steer(-1f), Tol);
+
+		// The throttle pedal takes the same path: floored it gives the sensitivity, released it is
+		// filtered 0.5, 0.25, 0.125.
+		Assert.Equal(0.5f, car.throttleInput, Tol);
+		Input.SetAxis("Vertical1", -1f);
+		Host.Step(1);
+		Assert.Equal(0.1875f, car.throttleInput, Tol);
+		Host.Step(2);
+		Assert.Equal(0.03125f, car.throttleInput, Tol);
 	}
 
 	[Fact]
@@ -279,8 +295,7 @@ public class PlayerControlsTests
 		RaceScene scene = RaceScene.Build();
 		var layout = Layout(scene, MobileType.TouchSteering);
 		layout.touchSteering = new Texture2D(64, 64);
-		layout.touchSteeringSectorPos = new Vector2(0, 0.5f);
-		layout.touchSteeringSectorSize = new Vector2(0.5f, 0.5f);
+		layout.touchSteeringSectorPos = new Vector2(0, 0.5f); // with the default size, 250 px square
 		layout.accelerometerSettings = true;
 		layout.accelerometerDeadZone = 0.1f;
 		Host.Play();
@@ -292,13 +307,14 @@ public class PlayerControlsTests
 			Host.Step(1);
 			return car.innerSteerInput;
 		}
-		Assert.Equal(0f, Steer(100, 100));
-		Assert.Equal(0.4f / 0.9f, Steer(145, 100), Tol);
-		Assert.Equal(0f, Steer(105, 100));
-		Assert.Equal(-1f, Steer(0, 100), Tol);
+		Assert.Equal(0f, Steer(100, 300));
+		Assert.Equal(0.4f / 0.9f, Steer(145, 300), Tol);
+		Assert.Equal(0f, Steer(105, 300));
+		Assert.Equal(-1f, Steer(0, 300), Tol);
 		Assert.Equal(0f, Steer(145, 700));
-		Assert.Equal(0f, Steer(300, 100));
-		Assert.Equal(0.4f / 0.9f, Steer(345, 100), Tol);
+		Assert.Equal(0f, Steer(200, 300));
+		Assert.Equal(0.4f / 0.9f, Steer(245, 300), Tol);
+		Assert.Equal(0f, Steer(300, 300));
 	}
 
 	[Fact]

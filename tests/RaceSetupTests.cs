@@ -46,6 +46,11 @@ public class RaceSetupTests
 		s.steerHelp = 0.2f;
 		s.automaticGearShifting = false;
 		s.controlDigital = true;
+		// One AI colour for three AI cars: the others keep the prefab's colour.
+		s.carShader = new[] { Shader.Find("Diffuse") };
+		s.shaderColorPropertyName = new[] { "_Color" };
+		s.carAiColors = new[] { Color.red };
+		scene.carPrefab.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
 		Host.Play();
 
 		var cars = scene.manager.OpponentsVar;
@@ -54,6 +59,7 @@ public class RaceSetupTests
 		Assert.Equal(1, SlotOf(scene, player));
 		Assert.Equal(new[] { "Anna", "Bruno", "Carla", "Player" }, cars.Select(c => c.answersName).OrderBy(n => n));
 		Assert.Equal("Player", player.answersName);
+		Assert.Equal(new[] { Color.red, Color.white, Color.white }, new[] { "Anna", "Bruno", "Carla" }.Select(n => cars.Single(c => c.answersName == n).renderer.material.color));
 		Host.Step(1);
 
 		IRDSCarControllInput input = player.GetCarInputs();
@@ -186,10 +192,17 @@ public class RaceSetupTests
 		Host.Play();
 		Host.Step(1);
 		var first = scene.placeCars.AddNewAICar(scene.carPrefab, Color.red, "Dora");
+		// A car on external physics needs no damage component.
+		scene.carPrefab.GetComponent<IRDSCarControllerAI>().isExternalCarPhysics = true;
+		Object.Destroy(scene.carPrefab.GetComponent<IRDSCarDamage>());
 		var second = scene.placeCars.AddNewAICar(scene.carPrefab, Color.red, "Emil");
 		Assert.Equal(4, SlotOf(scene, first));
 		Assert.Equal(5, SlotOf(scene, second));
 		Assert.Null(scene.placeCars.AddNewAICar(scene.carPrefab, Color.red, "Fritz"));
+		// A freed slot is taken once; then the full grid refuses the next car.
+		Assert.True(scene.placeCars.RemoveCar(first));
+		Assert.Equal(4, SlotOf(scene, scene.placeCars.AddNewAICar(scene.carPrefab, Color.red, "Fritz")));
+		Assert.Null(scene.placeCars.AddNewAICar(scene.carPrefab, Color.red, "Gus"));
 	}
 
 	[Fact]

@@ -11,5 +11,10 @@ namespace UnityEngine
 			mask.value = intVal;
 			return mask;
 		}
+
+		public static implicit operator int(LayerMask mask)
+		{
+			return mask.value;
+		}
 	}
 }

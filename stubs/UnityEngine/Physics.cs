@@ -21,18 +21,19 @@ namespace UnityEngine
 			return Host.components.OfType<Collider>().Where(c => c.enabled && !c.isTrigger && !(c is WheelCollider) && c.gameObject.activeInHierarchy).ToArray();
 		}
 
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
 		{
-			return Cast(start, (end - start).normalized, (end - start).magnitude, null, out hitInfo);
+			return Cast(start, (end - start).normalized, (end - start).magnitude, null, out hitInfo, layerMask);
 		}
 
-		// The nearest box entered from outside along the ray, skipping the colliders of one body.
-		internal static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Rigidbody ignore, out RaycastHit hitInfo)
+		// The nearest box entered from outside along the ray, skipping the colliders of one body
+		// and those on layers outside the mask.
+		internal static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Rigidbody ignore, out RaycastHit hitInfo, int layerMask = -1)
 		{
 			hitInfo = new RaycastHit { distance = float.PositiveInfinity };
 			foreach (Collider c in Colliders())
 			{
-				if ((ignore != null && c.attachedRigidbody == ignore) || !Slab(c.bounds, origin, direction, out float t, out Vector3 n))
+				if ((ignore != null && c.attachedRigidbody == ignore) || (layerMask & (1 << c.gameObject.layer)) == 0 || !Slab(c.bounds, origin, direction, out float t, out Vector3 n))
 					continue;
 				if (t <= maxDistance && t < hitInfo.distance)
 					hitInfo = new RaycastHit { point = origin + direction * t, normal = n, distance = t, collider = c };
