@@ -165,7 +165,9 @@ public class CameraAndRaceLineTests
 			Object.Destroy(view.gameObject);
 		scene.carCamera.AddOpponent(current); // the camera takes the cars' views again
 		Transform target = scene.carCamera.GetTarget();
-		Assert.True(System.Threading.Tasks.Task.Run(() => scene.carCamera.changeView()).Wait(2000));
+		var change = new System.Threading.Thread(() => scene.carCamera.changeView()) { IsBackground = true };
+		change.Start();
+		Assert.True(change.Join(2000));
 		Assert.Same(target, scene.carCamera.GetTarget());
 	}
 
