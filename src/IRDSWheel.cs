@@ -315,9 +315,7 @@ public class IRDSWheel : MonoBehaviour {
 		            }
 		            if (coef.Length >= 13) {
 		                System.Array.Copy(coef, this.bCoefficients, coef.Length);
-		            }
-		            if (Application.isPlaying) {
-		                if (coef.Length >= 13) {
+		                if (Application.isPlaying) {
 		                    this.originalb2 = coef[2];
 		                    this.Start();
 		                }
@@ -330,9 +328,7 @@ public class IRDSWheel : MonoBehaviour {
 		            }
 		            if (coef.Length >= 15) {
 		                System.Array.Copy(coef, this.aCoefficients, coef.Length);
-		            }
-		            if (Application.isPlaying) {
-		                if (coef.Length >= 15) {
+		                if (Application.isPlaying) {
 		                    this.originala2 = coef[2];
 		                    this.Start();
 		                }
