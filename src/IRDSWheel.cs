@@ -127,7 +127,7 @@ public class IRDSWheel : MonoBehaviour {
 
 	private WheelCollider wheelCollider;//wheelCollider
 
-	public A.B wheelExtension;
+	public IRDSWheelExtension wheelExtension;
 
 	private float springStiffness = 5000f;//suspensionSpring.spring
 

@@ -1,9 +1,0 @@
-namespace A
-{
-	/// <summary>
-	/// Type of IRDSWheel.wheelExtension, which nothing reads; holds nothing.
-	/// </summary>
-	public class B
-	{
-	}
-}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Type of IRDSWheel.wheelExtension, which nothing reads; holds nothing.
+/// </summary>
+public class IRDSWheelExtension
+{
+}
