@@ -11,10 +11,12 @@ public class IRDSCarControllerAI : MonoBehaviour
 {
 	//driver name
 	public string answersName;
-	//pit number
-	public int aL;
+	public int pitNumber;
 	//AI driver skill values, drawn from the DriversSettings ranges
-	public float aM, am, aN, an, aO, ao, ap, aQ, aq, ar, aR, @as, aS, aT, aU, au, av, aw, aX, ax, aY, ay, aZ, aP;
+	public float AggressivenessOnBrake, speedSteeringFactor, LOOKAHEAD_FACTOR, CorneringSpeedFactor, maxDriftAngle, steeringDriftFactor;
+	public float sideAvoidingFactor, collisionSideFactor, overtakeFactor, humanError, overtakeSpeedDiference;
+	public float overtakeOffsetIncrementMax, overtakeOffsetIncrementMin, shifFactor, tyrechangePorcentage, fuelloadPorcentage;
+	public float FullAccelMaring, frontCollDist, backCollDist, sideMargin, heightMargin, LENGTH_MARGIN, SIDE_MARGIN, driftingThrotleFactor;
 	public float shiftUpFactor, backToLineIncrement, offTrackThrottleMulpilier, jumpThrottleMulpilier, jumpThrottleTime;
 	public float targetDistanceFromPlayer, targetDistanceFromPlayerThreshold;
 	public int subTrackChoosedMode;
@@ -37,7 +39,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	public bool haveTheFlag, wrongWay;
 	public Texture myIcon;
 	//the other cars of the race
-	public List<IRDSCarControllerAI> Bz = new List<IRDSCarControllerAI>();
+	public List<IRDSCarControllerAI> opponents = new List<IRDSCarControllerAI>();
 
 	IRDSCarControllInput carInputs;
 	IRDSNavigateTWaypoints navigation;
@@ -120,7 +122,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	public int GetPosition()
 	{
 		int position = 1;
-		foreach (IRDSCarControllerAI other in Bz)
+		foreach (IRDSCarControllerAI other in opponents)
 		{
 			if (other && other.GetNavigateTWaypoints() && GetNavigateTWaypoints()
 				&& (other.navigation.passedWaypoints > navigation.passedWaypoints
@@ -153,7 +155,7 @@ public class IRDSCarControllerAI : MonoBehaviour
 	//the list of the other cars changed
 	public void UpdateOppQuantity()
 	{
-		Bz.RemoveAll(car => car == null);
+		opponents.RemoveAll(car => car == null);
 	}
 
 	void Start()
@@ -163,9 +165,9 @@ public class IRDSCarControllerAI : MonoBehaviour
 		{
 			foreach (IRDSCarControllerAI car in manager.OpponentsVar)
 			{
-				if (car && car != this && !Bz.Contains(car))
+				if (car && car != this && !opponents.Contains(car))
 				{
-					Bz.Add(car);
+					opponents.Add(car);
 				}
 			}
 		}

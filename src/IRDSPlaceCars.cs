@@ -540,7 +540,7 @@ public class IRDSPlaceCars : MonoBehaviour
 							
 					// Each car gets the next pit number in spawn order. pitNumber is incremented
 					// once per loop step.
-					playerControll.aL = pitNumber;
+					playerControll.pitNumber = pitNumber;
 
 					playerControll.respawnHeight = levelSettings.respawnHeight;
 					playerControll.myGridPosition = randomPos1 [playerCounts];
@@ -881,7 +881,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempCarControlAI.respawnHeight = levelSettings.respawnHeight;
 					tempCarControlAI.enabled = true;
 					
-					tempCarControlAI.aL = pitNumber;
+					tempCarControlAI.pitNumber = pitNumber;
 					// The slot the car was placed on.
 					tempCarControlAI.myGridPosition = randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts];
 					
@@ -1341,35 +1341,35 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		int randomLevel = Random.Range (levelSettings.levelOfAICarsMin, levelSettings.levelOfAICarsMax + 1);
 		
-		AIDriver.aM = Random.Range (driverSettings [randomLevel].AggressivenessOnBrakeMin, driverSettings [randomLevel].AggressivenessOnBrakeMax);
-		AIDriver.am = Random.Range (driverSettings [randomLevel].speedSteeringFactorMin, driverSettings [randomLevel].speedSteeringFactorMax);
-		AIDriver.aN = Random.Range (driverSettings [randomLevel].LOOKAHEAD_FACTORMin, driverSettings [randomLevel].LOOKAHEAD_FACTORMax);
-		AIDriver.an = Random.Range (driverSettings [randomLevel].CorneringSpeedFactorMin, driverSettings [randomLevel].CorneringSpeedFactorMax);
+		AIDriver.AggressivenessOnBrake = Random.Range (driverSettings [randomLevel].AggressivenessOnBrakeMin, driverSettings [randomLevel].AggressivenessOnBrakeMax);
+		AIDriver.speedSteeringFactor = Random.Range (driverSettings [randomLevel].speedSteeringFactorMin, driverSettings [randomLevel].speedSteeringFactorMax);
+		AIDriver.LOOKAHEAD_FACTOR = Random.Range (driverSettings [randomLevel].LOOKAHEAD_FACTORMin, driverSettings [randomLevel].LOOKAHEAD_FACTORMax);
+		AIDriver.CorneringSpeedFactor = Random.Range (driverSettings [randomLevel].CorneringSpeedFactorMin, driverSettings [randomLevel].CorneringSpeedFactorMax);
 
-		AIDriver.aO = Random.Range (driverSettings [randomLevel].maxDriftAngleMin, driverSettings [randomLevel].maxDriftAngleMax);
-		AIDriver.ao = Random.Range (driverSettings [randomLevel].steeringDriftFactorMin, driverSettings [randomLevel].steeringDriftFactorMax);
-		AIDriver.ap = Random.Range (driverSettings [randomLevel].sideAvoidingFactorMin, driverSettings [randomLevel].sideAvoidingFactorMax);
+		AIDriver.maxDriftAngle = Random.Range (driverSettings [randomLevel].maxDriftAngleMin, driverSettings [randomLevel].maxDriftAngleMax);
+		AIDriver.steeringDriftFactor = Random.Range (driverSettings [randomLevel].steeringDriftFactorMin, driverSettings [randomLevel].steeringDriftFactorMax);
+		AIDriver.sideAvoidingFactor = Random.Range (driverSettings [randomLevel].sideAvoidingFactorMin, driverSettings [randomLevel].sideAvoidingFactorMax);
 
-		AIDriver.aQ = Random.Range (driverSettings [randomLevel].collisionSideFactorMin, driverSettings [randomLevel].collisionSideFactorMax);
-		AIDriver.aq = Random.Range (driverSettings [randomLevel].overtakeFactorMin, driverSettings [randomLevel].overtakeFactorMax);
-		AIDriver.ar = Random.Range (driverSettings [randomLevel].humanErrorMin, driverSettings [randomLevel].humanErrorMax);
-		AIDriver.aR = Random.Range (driverSettings [randomLevel].overtakeSpeedDiferenceMin, driverSettings [randomLevel].overtakeSpeedDiferenceMax);
-		AIDriver.@as = Random.Range (driverSettings [randomLevel].overtakeOffsetIncrementMaxMin, driverSettings [randomLevel].overtakeOffsetIncrementMaxMax);
-		AIDriver.aS = Random.Range (driverSettings [randomLevel].overtakeOffsetIncrementMinMin, driverSettings [randomLevel].overtakeOffsetIncrementMinMax);
-		AIDriver.aT = Random.Range (driverSettings [randomLevel].shifFactorMin, driverSettings [randomLevel].shifFactorMax);
+		AIDriver.collisionSideFactor = Random.Range (driverSettings [randomLevel].collisionSideFactorMin, driverSettings [randomLevel].collisionSideFactorMax);
+		AIDriver.overtakeFactor = Random.Range (driverSettings [randomLevel].overtakeFactorMin, driverSettings [randomLevel].overtakeFactorMax);
+		AIDriver.humanError = Random.Range (driverSettings [randomLevel].humanErrorMin, driverSettings [randomLevel].humanErrorMax);
+		AIDriver.overtakeSpeedDiference = Random.Range (driverSettings [randomLevel].overtakeSpeedDiferenceMin, driverSettings [randomLevel].overtakeSpeedDiferenceMax);
+		AIDriver.overtakeOffsetIncrementMax = Random.Range (driverSettings [randomLevel].overtakeOffsetIncrementMaxMin, driverSettings [randomLevel].overtakeOffsetIncrementMaxMax);
+		AIDriver.overtakeOffsetIncrementMin = Random.Range (driverSettings [randomLevel].overtakeOffsetIncrementMinMin, driverSettings [randomLevel].overtakeOffsetIncrementMinMax);
+		AIDriver.shifFactor = Random.Range (driverSettings [randomLevel].shifFactorMin, driverSettings [randomLevel].shifFactorMax);
 
 		AIDriver.shiftUpFactor = Random.Range (driverSettings [randomLevel].shiftUpFactorMin, driverSettings [randomLevel].shiftUpFactorMax);
-		AIDriver.aU = Random.Range (driverSettings [randomLevel].tyrechangePorcentageMin, driverSettings [randomLevel].tyrechangePorcentageMax);
-		AIDriver.au = Random.Range (driverSettings [randomLevel].fuelloadPorcentageMin, driverSettings [randomLevel].fuelloadPorcentageMax);
-		AIDriver.av = Random.Range (driverSettings [randomLevel].FullAccelMaringMin, driverSettings [randomLevel].FullAccelMaringMax);
+		AIDriver.tyrechangePorcentage = Random.Range (driverSettings [randomLevel].tyrechangePorcentageMin, driverSettings [randomLevel].tyrechangePorcentageMax);
+		AIDriver.fuelloadPorcentage = Random.Range (driverSettings [randomLevel].fuelloadPorcentageMin, driverSettings [randomLevel].fuelloadPorcentageMax);
+		AIDriver.FullAccelMaring = Random.Range (driverSettings [randomLevel].FullAccelMaringMin, driverSettings [randomLevel].FullAccelMaringMax);
 
-		AIDriver.aw = Random.Range (driverSettings [randomLevel].frontCollDistMin, driverSettings [randomLevel].frontCollDistMax);
-		AIDriver.aX = Random.Range (driverSettings [randomLevel].backCollDistMin, driverSettings [randomLevel].backCollDistMax);
-		AIDriver.ax = Random.Range (driverSettings [randomLevel].sideMarginMin, driverSettings [randomLevel].sideMarginMax);
-		AIDriver.aY = Random.Range (driverSettings [randomLevel].heightMarginMin, driverSettings [randomLevel].heightMarginMax);
-		AIDriver.ay = Random.Range (driverSettings [randomLevel].LENGTH_MARGINMin, driverSettings [randomLevel].LENGTH_MARGINMax);
-		AIDriver.aZ = Random.Range (driverSettings [randomLevel].SIDE_MARGINMin, driverSettings [randomLevel].SIDE_MARGINMax);
-		AIDriver.aP = Random.Range (driverSettings [randomLevel].driftingThrotleFactorMin, driverSettings [randomLevel].driftingThrotleFactorMax);
+		AIDriver.frontCollDist = Random.Range (driverSettings [randomLevel].frontCollDistMin, driverSettings [randomLevel].frontCollDistMax);
+		AIDriver.backCollDist = Random.Range (driverSettings [randomLevel].backCollDistMin, driverSettings [randomLevel].backCollDistMax);
+		AIDriver.sideMargin = Random.Range (driverSettings [randomLevel].sideMarginMin, driverSettings [randomLevel].sideMarginMax);
+		AIDriver.heightMargin = Random.Range (driverSettings [randomLevel].heightMarginMin, driverSettings [randomLevel].heightMarginMax);
+		AIDriver.LENGTH_MARGIN = Random.Range (driverSettings [randomLevel].LENGTH_MARGINMin, driverSettings [randomLevel].LENGTH_MARGINMax);
+		AIDriver.SIDE_MARGIN = Random.Range (driverSettings [randomLevel].SIDE_MARGINMin, driverSettings [randomLevel].SIDE_MARGINMax);
+		AIDriver.driftingThrotleFactor = Random.Range (driverSettings [randomLevel].driftingThrotleFactorMin, driverSettings [randomLevel].driftingThrotleFactorMax);
 		AIDriver.backToLineIncrement = Random.Range (driverSettings [randomLevel].backToLineIncrementMin, driverSettings [randomLevel].backToLineIncrementMax);
 
 		AIDriver.subTrackChoosedMode = driverSettings [randomLevel].subTrackChoosedMode;
@@ -1502,7 +1502,7 @@ public class IRDSPlaceCars : MonoBehaviour
 	
 	/// <summary>
 	/// Registers a car that already exists in the scene as a player. The opponent array is taken
-	/// before the car is added, so the car is not put into its own Bz list.
+	/// before the car is added, so the car is not put into its own opponents list.
 	/// </summary>
 	public IRDSCarControllerAI AddNewPlayerCar(IRDSCarControllerAI player, IRDSOtherPlayers controls, string driverName) {
 		
@@ -1528,9 +1528,9 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			
-			if (!opponent.Bz.Contains (player)) {
+			if (!opponent.opponents.Contains (player)) {
 				
-				opponent.Bz.Add (player);
+				opponent.opponents.Add (player);
 				opponent.UpdateOppQuantity ();
 				
 			}
@@ -1558,7 +1558,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		player.respawnHeight = levelSettings.respawnHeight;
 		
-		player.aL = pitNumber;
+		player.pitNumber = pitNumber;
 		pitNumber++;
 		
 		// Gives the car the race's start time, so a car joining mid-race is timed against the same
@@ -1851,9 +1851,9 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			
-			if (!opponent.Bz.Contains (AI)) {
+			if (!opponent.opponents.Contains (AI)) {
 				
-				opponent.Bz.Add (AI);
+				opponent.opponents.Add (AI);
 				opponent.UpdateOppQuantity ();
 				
 			}
@@ -1880,7 +1880,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		AI.respawnHeight = levelSettings.respawnHeight;
 		
-		AI.aL = pitNumber;
+		AI.pitNumber = pitNumber;
 		pitNumber++;
 		
 		AI.SetStartTime(IRDSStatistics.raceStartTime);
@@ -2084,9 +2084,9 @@ public class IRDSPlaceCars : MonoBehaviour
 					
 					foreach (IRDSCarControllerAI opponent in Opponents) {
 						
-						if (!opponent.Bz.Contains (newAIRacer)) {
+						if (!opponent.opponents.Contains (newAIRacer)) {
 							
-							opponent.Bz.Add (newAIRacer);
+							opponent.opponents.Add (newAIRacer);
 							opponent.UpdateOppQuantity ();
 							
 						}
@@ -2112,7 +2112,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					}
 					
 
-					newAIRacer.aL = pitNumber;
+					newAIRacer.pitNumber = pitNumber;
 					newAIRacer.myGridPosition = lastGridPosition;
 					usedGridPosition [lastGridPosition] = true;
 					lastGridPosition++;
@@ -2156,7 +2156,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			if (car.GetInstanceID() != opponent.GetInstanceID()) {
 			
-				flag |= opponent.Bz.Remove(car);
+				flag |= opponent.opponents.Remove(car);
 
 				Debug.Log(flag);
 
@@ -2198,7 +2198,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	/// <summary>
 	/// Adds a car created elsewhere, for example over the network, to the manager, to every
-	/// opponent's Bz list, to the statistics and to the camera. It does nothing for null, and the
+	/// opponent's opponents list, to the statistics and to the camera. It does nothing for null, and the
 	/// Contains checks avoid listing a car twice.
 	/// </summary>
 	public void RegisterNewCar(IRDSCarControllerAI car, bool isNetworkCar) {
@@ -2221,9 +2221,9 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			
-			if (!opponent.Bz.Contains (car)) {
+			if (!opponent.opponents.Contains (car)) {
 				
-				opponent.Bz.Add (car);
+				opponent.opponents.Add (car);
 				opponent.UpdateOppQuantity ();
 				
 			}

@@ -29,7 +29,7 @@ public class RaceSetupTests
 	static void AssertJoinedTheRace(RaceScene scene, IRDSCarControllerAI car)
 	{
 		Assert.Single(scene.manager.OpponentsVar, c => c == car);
-		Assert.All(scene.manager.OpponentsVar.Where(c => c != car), c => Assert.Contains(car, c.Bz));
+		Assert.All(scene.manager.OpponentsVar.Where(c => c != car), c => Assert.Contains(car, c.opponents));
 		Assert.Contains(car, scene.statistics.GetAllDriversList());
 		scene.carCamera.changeTarget(car.GetCarInputs().GetInstanceID());
 		Assert.Same(car, IRDSStatistics.GetCurrentCar());
@@ -71,7 +71,7 @@ public class RaceSetupTests
 		Assert.All(cars.Where(c => c != player), ai =>
 		{
 			Assert.False(ai.GetCarInputs().GetDigitalControl());
-			Assert.InRange(ai.an, 0.8f, 1.2f);
+			Assert.InRange(ai.CorneringSpeedFactor, 0.8f, 1.2f);
 		});
 		Assert.NotNull(GameObject.Find("CurrentLevelSettings"));
 	}
@@ -181,7 +181,7 @@ public class RaceSetupTests
 		Assert.False(ai.GetCarInputs().GetCarPilot());
 		Assert.True(player.GetCarInputs().GetCarPilot());
 		Assert.Equal("Dora", ai.answersName);
-		Assert.InRange(ai.an, 0.8f, 1.2f);
+		Assert.InRange(ai.CorneringSpeedFactor, 0.8f, 1.2f);
 		Assert.False(player.GetCarInputs().GetDrivetrain().automatic);
 	}
 
@@ -261,7 +261,7 @@ public class RaceSetupTests
 
 		Assert.True(scene.placeCars.RemoveCar(ai));
 		Assert.False(scene.placeCars.usedGridPosition[slot]);
-		Assert.All(scene.manager.OpponentsVar.Where(c => c != ai), c => Assert.DoesNotContain(ai, c.Bz));
+		Assert.All(scene.manager.OpponentsVar.Where(c => c != ai), c => Assert.DoesNotContain(ai, c.opponents));
 		Assert.DoesNotContain(ai, scene.statistics.GetAllDriversList());
 		scene.carCamera.changeTarget(ai.GetCarInputs().GetInstanceID());
 		Assert.NotSame(ai, IRDSStatistics.GetCurrentCar());
