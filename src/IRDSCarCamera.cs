@@ -437,14 +437,14 @@ public class IRDSCarCamera : MonoBehaviour {
 			float wantedRotationAngle = target.eulerAngles.y;
 			bool rotationFromWaypoints = false;
 			// Waypoint heading replaces the target's own yaw, itself damped against lastRotation
-			// so the camera does not snap on waypoint changes. Pit-lane cars use the separate GU
-			// waypoint list.
+			// so the camera does not snap on waypoint changes. Pit-lane cars use the separate
+			// pitWaypoints list.
 			if (IRDSStatistics.GetCurrentCar() != null && cameraPositions[currentTargetIndex, currentView].getRotationFromWaypoints)
 			{
 				rotationFromWaypoints = true;
 				if (IRDSStatistics.GetCurrentCar().GetNavigateTWaypoints().onPits)
 				{
-					wantedRotationAngle = Mathf.LerpAngle(lastRotation, IRDSWPManager.GU[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles.y, rotationDamping * Time.deltaTime * currentDampingSpeedMultiplier);
+					wantedRotationAngle = Mathf.LerpAngle(lastRotation, IRDSWPManager.pitWaypoints[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles.y, rotationDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 				}
 				else
 				{
@@ -487,7 +487,7 @@ public class IRDSCarCamera : MonoBehaviour {
 				{
 					if (IRDSStatistics.GetCurrentCar().GetNavigateTWaypoints().onPits)
 					{
-						target.eulerAngles = IRDSWPManager.GU[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles;
+						target.eulerAngles = IRDSWPManager.pitWaypoints[IRDSStatistics.GetCurrentCar().GetCurrentWaypointS()].eulerAngles;
 					}
 					else
 					{

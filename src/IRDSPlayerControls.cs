@@ -499,8 +499,8 @@ public class IRDSPlayerControls : MonoBehaviour {
 				cd.throttleWanted = Mathf.Clamp((Input.GetAxis (brakeAxis) + 1) / 2, -1, 1);
 			}
 		}
-		// Throttle is cut while heading to the pits and above the IRDSWPManager.gp speed.
-		if(IRcci.GetGoPits() && IRcci.GetCarSpeed() > IRDSWPManager.gp){
+		// Throttle is cut while heading to the pits and above the IRDSWPManager.pitSpeedLimit speed.
+		if(IRcci.GetGoPits() && IRcci.GetCarSpeed() > IRDSWPManager.pitSpeedLimit){
 			cd.throttleWanted = 0;
 		}
 		float throttleTimer;

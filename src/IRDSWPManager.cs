@@ -11,16 +11,16 @@ public class IRDSWPManager : MonoBehaviour
 	//the waypoints, in racing line order
 	public static List<Transform> waypointsS = new List<Transform>();
 	//pit lane waypoints
-	public static List<Transform> GU = new List<Transform>();
+	public static List<Transform> pitWaypoints = new List<Transform>();
 	//for each racing line point, the index of the nearest right and left track limit point
-	public static int[] rAMP = new int[0];
-	public static int[] rALPM = new int[0];
+	public static int[] nearestRightLimitPoint = new int[0];
+	public static int[] nearestLeftLimitPoint = new int[0];
 	//pit lane speed limit, in the unit of IRDSCarControllInput.GetCarSpeed()
-	public static float gp = 16.7f;
+	public static float pitSpeedLimit = 16.7f;
 
 	public List<Transform> waypointsSerialized = new List<Transform>();
 	//number of race line segments, one per racing line point
-	public int GV;
+	public int numSegments;
 	//the track is a closed circuit; false for a point to point track
 	public bool GR = true;
 	public bool draggingDC;
@@ -33,7 +33,7 @@ public class IRDSWPManager : MonoBehaviour
 
 	public int GetNumsegments()
 	{
-		return GV;
+		return numSegments;
 	}
 
 	void Awake()
@@ -43,9 +43,9 @@ public class IRDSWPManager : MonoBehaviour
 		waypointsSerialized = new List<Transform>(racingLinePoints);
 		waypointsSerialized.RemoveAt(0);
 		waypointsS = waypointsSerialized;
-		GV = racingLinePoints.Length;
-		rAMP = NearestPoints(racingLinePoints, GameObject.Find("trackLimitRight").GetComponentsInChildren<Transform>());
-		rALPM = NearestPoints(racingLinePoints, GameObject.Find("trackLimitLeft").GetComponentsInChildren<Transform>());
+		numSegments = racingLinePoints.Length;
+		nearestRightLimitPoint = NearestPoints(racingLinePoints, GameObject.Find("trackLimitRight").GetComponentsInChildren<Transform>());
+		nearestLeftLimitPoint = NearestPoints(racingLinePoints, GameObject.Find("trackLimitLeft").GetComponentsInChildren<Transform>());
 	}
 
 	int[] NearestPoints(Transform[] line, Transform[] limit)

@@ -44,8 +44,8 @@ public class IRDSraceLineRenderer : MonoBehaviour {
         for (int i = 0; i < raceLineLength; i++)
             raceLine[i] = new RaceLinePoint();
 
-        // One mesh object per segment; Hd ties each to the waypoint it tints.
-        for (int t = 0; t < WPManager.GV; t++)
+        // One mesh object per segment; waypointIndex ties each to the waypoint it tints.
+        for (int t = 0; t < WPManager.numSegments; t++)
         {
             Mark[t] = new GameObject();
             Mark[t].AddComponent<MeshFilter>();
@@ -61,7 +61,7 @@ public class IRDSraceLineRenderer : MonoBehaviour {
 
             Mark[t].renderer.castShadows = false;
             Mark[t].renderer.receiveShadows = false;
-            Mark[t].GetComponent<IRDSraceLineRendererUpdate>().Hd = t;
+            Mark[t].GetComponent<IRDSraceLineRendererUpdate>().waypointIndex = t;
 
         }
         int k = -1;
@@ -76,9 +76,9 @@ public class IRDSraceLineRenderer : MonoBehaviour {
         foreach (Transform child in racingLinePoints)
         {
 
-            // g indexes the rAMP and rALPM tables; when it runs past their end it wraps to 1, and
-            // entry 0 is never used.
-            if (g >= IRDSWPManager.rAMP.Length) g = 1;
+            // g indexes the nearestRightLimitPoint and nearestLeftLimitPoint tables; when it runs past
+            // their end it wraps to 1, and entry 0 is never used.
+            if (g >= IRDSWPManager.nearestRightLimitPoint.Length) g = 1;
 
             if (g != 0)
             {
@@ -86,14 +86,14 @@ public class IRDSraceLineRenderer : MonoBehaviour {
                 // The racing line point and the right limit point are rotated only to read an
                 // angle, and both are restored afterwards so the scene is left unchanged.
                 Quaternion originalPointRotation = child.rotation;
-                Quaternion racingLimitRotation = racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation;
+                Quaternion racingLimitRotation = racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation;
 
                 // Aiming the right limit at the matching left limit gives the bank of the track
                 // across its width, taken from the Euler x angle.
-                racingLimitRightPoints[IRDSWPManager.rAMP[g]].LookAt(racingLimitLeftPoints[IRDSWPManager.rALPM[g]]);
+                racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].LookAt(racingLimitLeftPoints[IRDSWPManager.nearestLeftLimitPoint[g]]);
 
-                float angleRailEulerX = racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation.eulerAngles.x;
-                racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation = racingLimitRotation;
+                float angleRailEulerX = racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation.eulerAngles.x;
+                racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation = racingLimitRotation;
                 // The bank angle is applied as the z rotation of the racing line point so that
                 // child.up, used as the mesh normal, tilts with the track edges.
                 racingLimitRotation = Quaternion.Euler(child.rotation.eulerAngles.x, child.rotation.eulerAngles.y, angleRailEulerX);
@@ -123,17 +123,17 @@ public class IRDSraceLineRenderer : MonoBehaviour {
 
                 // The closing point reuses the third racing line point to join the end of the
                 // circuit back to the start.
-                if (g >= IRDSWPManager.rAMP.Length) g = 2;
+                if (g >= IRDSWPManager.nearestRightLimitPoint.Length) g = 2;
 
 
 
-                Quaternion rod = racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation;
+                Quaternion rod = racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation;
 
 
-                racingLimitRightPoints[IRDSWPManager.rAMP[g]].LookAt(racingLimitLeftPoints[IRDSWPManager.rALPM[g]]);
+                racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].LookAt(racingLimitLeftPoints[IRDSWPManager.nearestLeftLimitPoint[g]]);
 
-                float angleRail = racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation.eulerAngles.x;
-                racingLimitRightPoints[IRDSWPManager.rAMP[g]].rotation = rod;
+                float angleRail = racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation.eulerAngles.x;
+                racingLimitRightPoints[IRDSWPManager.nearestRightLimitPoint[g]].rotation = rod;
                 rod = Quaternion.Euler(racingLinePoints[2].rotation.eulerAngles.x, racingLinePoints[2].rotation.eulerAngles.y, angleRail);
                 racingLinePoints[2].rotation = rod;
 
@@ -203,68 +203,68 @@ public class IRDSraceLineRenderer : MonoBehaviour {
 		var mesh = Mark[w].GetComponent<MeshFilter>().mesh as Mesh;
 		mesh.Clear();
 		
-		int qq = 0;
+		int quad = 0;
 		
 		for(int i = 0; i < rlIndex && i < raceLineLength; i++){
 			// Only points with a live predecessor still in the buffer make a quad. Example: with
 			// raceLineLength 1024 and rlIndex 1030, a predecessor index of 6 or less has been
 			// overwritten and is skipped.
 			if(raceLine[i].index != -1 && raceLine[i].index > rlIndex - raceLineLength){
-				qq ++;
+				quad ++;
 			}
 		}
 		
-		var verts = new Vector3[qq * 4];
-		var normals = new Vector3[qq * 4];
-		var tangents = new Vector4[qq * 4];
-		var colors = new Color[qq * 4];
-		var uvs = new Vector2[qq * 4];
-		var tris = new int[qq * 6];
+		var verts = new Vector3[quad * 4];
+		var normals = new Vector3[quad * 4];
+		var tangents = new Vector4[quad * 4];
+		var colors = new Color[quad * 4];
+		var uvs = new Vector2[quad * 4];
+		var tris = new int[quad * 6];
 		
 
 		//a mesh piece has 4 vertices, 6 vertex indexes [triangle1 =0,1,2 ;triangle2 = 3,4,5], 4 colors and 4 UV (one per vertex)
-		qq = 0;
+		quad = 0;
 		for(int i = 0; i < rlIndex && i < raceLineLength; i++){
 			if(raceLine[i].index != -1 && raceLine[i].index > rlIndex - raceLineLength){
 				RaceLinePoint pp = raceLine[i];
 				RaceLinePoint p = raceLine[pp.index % raceLineLength];
 
-				verts[qq * 4] = p.leftPos;
-				verts[qq * 4 + 1] = p.rightPos;
-				verts[qq * 4 + 2] = pp.leftPos;
-				verts[qq * 4 + 3] = pp.rightPos;
+				verts[quad * 4] = p.leftPos;
+				verts[quad * 4 + 1] = p.rightPos;
+				verts[quad * 4 + 2] = pp.leftPos;
+				verts[quad * 4 + 3] = pp.rightPos;
 				
-				normals[qq * 4] = p.normal;
-				normals[qq * 4 + 1] = p.normal;
-				normals[qq * 4 + 2] = pp.normal;
-				normals[qq * 4 + 3] = pp.normal;
+				normals[quad * 4] = p.normal;
+				normals[quad * 4 + 1] = p.normal;
+				normals[quad * 4 + 2] = pp.normal;
+				normals[quad * 4 + 3] = pp.normal;
 				
-				tangents[qq * 4] = p.tangent;
-				tangents[qq * 4 + 1] = p.tangent;
-				tangents[qq * 4 + 2] = pp.tangent;
-				tangents[qq * 4 + 3] = pp.tangent;
+				tangents[quad * 4] = p.tangent;
+				tangents[quad * 4 + 1] = p.tangent;
+				tangents[quad * 4 + 2] = pp.tangent;
+				tangents[quad * 4 + 3] = pp.tangent;
 				
-				colors[qq * 4] = new Color(0, 0, 0, 1.0f);
-				colors[qq * 4 + 1] = new Color(0, 0, 0, 1.0f);
-				colors[qq * 4 + 2] = new Color(0, 0, 0, 1.0f);
-				colors[qq * 4 + 3] = new Color(0, 0, 0, 1.0f);
+				colors[quad * 4] = new Color(0, 0, 0, 1.0f);
+				colors[quad * 4 + 1] = new Color(0, 0, 0, 1.0f);
+				colors[quad * 4 + 2] = new Color(0, 0, 0, 1.0f);
+				colors[quad * 4 + 3] = new Color(0, 0, 0, 1.0f);
 				
-				uvs[qq * 4] = new Vector2(0.0f, 0.0f);
-				uvs[qq * 4 + 1] = new Vector2(1.0f, 0.0f);
-				uvs[qq * 4 + 2] = new Vector2(0.0f, 1.0f);
-				uvs[qq * 4 + 3] = new Vector2(1.0f, 1.0f);
+				uvs[quad * 4] = new Vector2(0.0f, 0.0f);
+				uvs[quad * 4 + 1] = new Vector2(1.0f, 0.0f);
+				uvs[quad * 4 + 2] = new Vector2(0.0f, 1.0f);
+				uvs[quad * 4 + 3] = new Vector2(1.0f, 1.0f);
 				
 				// Indexes are written out of order (0,2,1 and 2,3,1) to set the winding so the
 				// quad faces along the normal.
-				tris[qq * 6] = qq * 4;
-				tris[qq * 6 + 2] = qq * 4 + 1;
-				tris[qq * 6 + 1] = qq * 4 + 2;
+				tris[quad * 6] = quad * 4;
+				tris[quad * 6 + 2] = quad * 4 + 1;
+				tris[quad * 6 + 1] = quad * 4 + 2;
 				
-				tris[qq * 6 + 3] = qq * 4 + 2;
-				tris[qq * 6 + 5] = qq * 4 + 1;
-				tris[qq * 6 + 4] = qq * 4 + 3;
+				tris[quad * 6 + 3] = quad * 4 + 2;
+				tris[quad * 6 + 5] = quad * 4 + 1;
+				tris[quad * 6 + 4] = quad * 4 + 3;
 				
-				qq ++;
+				quad ++;
 			}
 		}
 		

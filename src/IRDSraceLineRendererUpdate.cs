@@ -7,7 +7,7 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
     float velocitat_final;
     Color fader = Color.clear;
-    public int Hd;
+    public int waypointIndex;
     public float arrgleam = 0.2f;
     Renderer ri;
     float MAtimestart;
@@ -43,10 +43,10 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
                 // Only segments strictly ahead of the car and fewer than 100 waypoints ahead are
                 // tinted.
-                if ((IRDSStatistics.currentCar != null) && Hd > IRDSStatistics.currentCar.GetCurrentWaypointS() && Hd < IRDSStatistics.currentCar.GetCurrentWaypointS() + 100)
+                if ((IRDSStatistics.currentCar != null) && waypointIndex > IRDSStatistics.currentCar.GetCurrentWaypointS() && waypointIndex < IRDSStatistics.currentCar.GetCurrentWaypointS() + 100)
                 {
 
-                    velocitat_final = IRDSStatistics.currentCar.GetMaxSpeedEspec(Hd);
+                    velocitat_final = IRDSStatistics.currentCar.GetMaxSpeedEspec(waypointIndex);
 
 
                     fader = Color.white; //red green blue alpha  
@@ -78,7 +78,7 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
 
         //fading as car moves forward
-        if ((IRDSStatistics.currentCar != null) &&  IRDSStatistics.getCanRace && Hd < IRDSStatistics.currentCar.GetCurrentWaypointS() && Hd > IRDSStatistics.currentCar.GetCurrentWaypointS() - 2)
+        if ((IRDSStatistics.currentCar != null) &&  IRDSStatistics.getCanRace && waypointIndex < IRDSStatistics.currentCar.GetCurrentWaypointS() && waypointIndex > IRDSStatistics.currentCar.GetCurrentWaypointS() - 2)
         {
 
 

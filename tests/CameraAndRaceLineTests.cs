@@ -263,7 +263,7 @@ public class CameraAndRaceLineTests
 		for (int t = 0; t < segments; t++)
 		{
 			Transform segment = scene.raceLine.transform.Find("RaceLine" + t);
-			Assert.Equal(t, segment.GetComponent<IRDSraceLineRendererUpdate>().Hd);
+			Assert.Equal(t, segment.GetComponent<IRDSraceLineRendererUpdate>().waypointIndex);
 			Assert.Same(scene.raceLine.raceLineShared, segment.renderer.material.shader);
 			Assert.Equal(Cyan, segment.renderer.material.GetColor("_Color"));
 			materials.Add(segment.renderer.material);
@@ -304,8 +304,8 @@ public class CameraAndRaceLineTests
 		Host.Play();
 		Place(Player(scene), 10);
 		Host.Step(1);
-		scene.raceLine.transform.Find("RaceLine30").GetComponent<IRDSraceLineRendererUpdate>().Hd = 10 + 99;
-		scene.raceLine.transform.Find("RaceLine31").GetComponent<IRDSraceLineRendererUpdate>().Hd = 10 + 100;
+		scene.raceLine.transform.Find("RaceLine30").GetComponent<IRDSraceLineRendererUpdate>().waypointIndex = 10 + 99;
+		scene.raceLine.transform.Find("RaceLine31").GetComponent<IRDSraceLineRendererUpdate>().waypointIndex = 10 + 100;
 		Host.Run(3.3f);
 		Assert.False(IRDSStatistics.GetCanRace());
 		Assert.All(Enumerable.Range(0, scene.raceLine.transform.childCount), t => Assert.Equal(Cyan, Tint(scene, t)));
