@@ -110,10 +110,7 @@ public class IRDSraceLineRenderer : MonoBehaviour {
         //FINAL HEIGHT CALCULATE FOR ARMCO INCREASES AT CIRCUIT END
         {
 
-            IRDSWPManager WPManager2 = (IRDSWPManager)GameObject.FindObjectOfType(typeof(IRDSWPManager));
-
-
-            if (WPManager2.GR == true)
+            if (WPManager.GR)
             {
 
                 Quaternion originalPointND = racingLinePoints[2].rotation;
@@ -200,7 +197,7 @@ public class IRDSraceLineRenderer : MonoBehaviour {
 		
 		// Every segment mesh is rebuilt from all live points in the buffer, not just the newest
 		// quad.
-		var mesh = Mark[w].GetComponent<MeshFilter>().mesh as Mesh;
+		var mesh = Mark[w].GetComponent<MeshFilter>().mesh;
 		mesh.Clear();
 		
 		int quad = 0;
@@ -244,10 +241,10 @@ public class IRDSraceLineRenderer : MonoBehaviour {
 				tangents[quad * 4 + 2] = pp.tangent;
 				tangents[quad * 4 + 3] = pp.tangent;
 				
-				colors[quad * 4] = new Color(0, 0, 0, 1.0f);
-				colors[quad * 4 + 1] = new Color(0, 0, 0, 1.0f);
-				colors[quad * 4 + 2] = new Color(0, 0, 0, 1.0f);
-				colors[quad * 4 + 3] = new Color(0, 0, 0, 1.0f);
+				colors[quad * 4] = Color.black;
+				colors[quad * 4 + 1] = Color.black;
+				colors[quad * 4 + 2] = Color.black;
+				colors[quad * 4 + 3] = Color.black;
 				
 				uvs[quad * 4] = new Vector2(0.0f, 0.0f);
 				uvs[quad * 4 + 1] = new Vector2(1.0f, 0.0f);

@@ -5,12 +5,12 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
 
 
-    float velocitat_final;
+    float recommendedSpeed;
     Color fader = Color.clear;
     public int waypointIndex;
     public float arrgleam = 0.2f;
-    Renderer ri;
-    float MAtimestart;
+    Renderer segmentRenderer;
+    float timerStart;
     float EllapsedTime;
 
 
@@ -18,8 +18,8 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
     void Start()
     {
 
-        ri = renderer;
-        MAtimestart = TimerStart(); //timer
+        segmentRenderer = renderer;
+        timerStart = TimerStart(); //timer
 
 
     }
@@ -29,13 +29,13 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
 
         // Colour is recomputed at most once every arrgleam seconds rather than every frame.
-        EllapsedTime = getEllapsedTime(MAtimestart); //call the private function and retrieve ellapsed time
+        EllapsedTime = getEllapsedTime(timerStart); //call the private function and retrieve ellapsed time
 
 
         if (EllapsedTime > arrgleam)
         {
 
-            MAtimestart = TimerStart(); //restart timer
+            timerStart = TimerStart(); //restart timer
 
 
             if ((Time.timeScale != 0) && IRDSStatistics.getCanRace)
@@ -46,25 +46,24 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
                 if ((IRDSStatistics.currentCar != null) && waypointIndex > IRDSStatistics.currentCar.GetCurrentWaypointS() && waypointIndex < IRDSStatistics.currentCar.GetCurrentWaypointS() + 100)
                 {
 
-                    velocitat_final = IRDSStatistics.currentCar.GetMaxSpeedEspec(waypointIndex);
+                    recommendedSpeed = IRDSStatistics.currentCar.GetMaxSpeedEspec(waypointIndex);
 
 
                     fader = Color.white; //red green blue alpha  
 
 
 
-                    fader.r = 1.0f;
                     // Green and blue fall as the car's speed nears and passes the recommended
                     // speed, so the line goes from white to red. Example: recommended 100, car 99
                     // gives 0.5; car 100 or faster gives full red.
-                    fader.g = Mathf.Clamp01((velocitat_final - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2); //fade the color if velocitat final resulting exceed 2km
-                    fader.b = Mathf.Clamp01((velocitat_final - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2);
+                    fader.g = Mathf.Clamp01((recommendedSpeed - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2);
+                    fader.b = Mathf.Clamp01((recommendedSpeed - IRDSStatistics.currentCar.GetCarInputs().GetCarSpeed()) / 2);
 
 
 
 
-                    ri.material.SetColor("_Color", fader);
-                    ri.material.SetColor("_Emission", fader);
+                    segmentRenderer.material.SetColor("_Color", fader);
+                    segmentRenderer.material.SetColor("_Emission", fader);
 
 
                 }
@@ -87,8 +86,8 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
             fader = Color.white;
 
 
-            ri.material.SetColor("_Color", fader);
-            ri.material.SetColor("_Emission", fader);
+            segmentRenderer.material.SetColor("_Color", fader);
+            segmentRenderer.material.SetColor("_Emission", fader);
 
         }
 
@@ -97,10 +96,10 @@ public class IRDSraceLineRendererUpdate : MonoBehaviour
 
 
 
-    private float getEllapsedTime(float startTime1) //obtain ellapsed time..
+    private float getEllapsedTime(float startTime) //obtain ellapsed time..
     {
 
-        return Time.time - startTime1;
+        return Time.time - startTime;
 
     }
 
