@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class IRDSCarControllInput : MonoBehaviour {
    
-    public IRDSWheel[] allWheels; //with IRDSWheel
+    public IRDSWheel[] allWheels;
     public float innerBrakeInput;
     [Header("Brake1 In Percent %")]
-    public float innerBrakeInput2;
+    public float innerHandBrakeInput;
     public Transform gravityCenter;
     public float innerSteerInput;
     public float inputSteerP;
@@ -22,7 +22,7 @@ public class IRDSCarControllInput : MonoBehaviour {
     [HideInInspector]
     bool inPitsStop;
     [HideInInspector]
-    public bool aiDriver;
+    public bool playerDriver;
     public bool absEnable = true;
     public bool absTriggered;
     public bool escEnable = true;
@@ -69,11 +69,11 @@ public class IRDSCarControllInput : MonoBehaviour {
     int backLeftWheel;
     int backRightWheel;
     [HideInInspector]
-    public bool auto1;
+    public bool autoBrake;
     [HideInInspector]
-    public bool auto2;
+    public bool autoSteering;
     [HideInInspector]
-    public bool auto3;
+    public bool autoThrottle;
     [HideInInspector]
     public bool activateNitro;
     [HideInInspector]
@@ -180,11 +180,11 @@ public class IRDSCarControllInput : MonoBehaviour {
     }
     public bool GetCarPilot()
     {
-        return aiDriver;
+        return playerDriver;
     }
     public void SetCarPilot(bool flag)
     {
-        aiDriver = flag;
+        playerDriver = flag;
     }
 
     public void setBrakeInput(float brake1)
@@ -202,7 +202,7 @@ public class IRDSCarControllInput : MonoBehaviour {
     }
     public void setHandBrakeInput(float Hbrake)
     {
-        innerBrakeInput2 = Mathf.Clamp01(Hbrake);
+        innerHandBrakeInput = Mathf.Clamp01(Hbrake);
     }
     public void setClutchInput(float clutch)
     {
@@ -236,7 +236,7 @@ public class IRDSCarControllInput : MonoBehaviour {
     }
 
     public float GetHandBrakeInput() {
-        return innerBrakeInput2;
+        return innerHandBrakeInput;
     }
 
     public float GetClutchInput() {
@@ -465,7 +465,7 @@ public class IRDSCarControllInput : MonoBehaviour {
 
             if (trailer != null) {
                 trailer.innerBrakeInput = innerBrakeInput;
-                trailer.innerBrakeInput2 = innerBrakeInput2;
+                trailer.innerHandBrakeInput = innerHandBrakeInput;
                 trailer.throttleInput = throttleInput;
                 trailer.innerSteerInput = innerSteerInput;
             }
@@ -529,11 +529,11 @@ public class IRDSCarControllInput : MonoBehaviour {
             {
                 drivetrain.clutchInput = inputClutch;
             }
-            else if (innerBrakeInput != 0 || innerBrakeInput2 != 0)
+            else if (innerBrakeInput != 0 || innerHandBrakeInput != 0)
             {
                 // With automatic clutch, any brake or handbrake sets the clutch to 0.3. Otherwise
                 // the clutch value is left as it was.
-                drivetrain.clutchInput = Mathf.Clamp01(0.3f);
+                drivetrain.clutchInput = 0.3f;
             }
           
             bool[] onGroundArray = new bool[allWheels.Length];
@@ -541,7 +541,6 @@ public class IRDSCarControllInput : MonoBehaviour {
             
             float angle = 0;
             slipVelo = 0;
-            int iTer = 0;
             float clampedSteer = SteerHelp(innerSteerInput);
             bool isSkid = false;
             onGround = true;
@@ -550,27 +549,27 @@ public class IRDSCarControllInput : MonoBehaviour {
             for (int i = 0; i < allWheels.Length; i++)
             {
                 allWheels[i].brakeInput = innerBrakeInput;
-                allWheels[i].handBrakeInput = innerBrakeInput2;
+                allWheels[i].handBrakeInput = innerHandBrakeInput;
                 allWheels[i].steerInput = Mathf.Clamp(clampedSteer, -1, 1);
                 slipVelo += allWheels[i].slipVelo;
                 // Only a materialFriction of exactly 1 counts as on the track. Other surfaces
                 // leave the wheel off-track and it can't trigger skid sound.
                 if (allWheels[i].materialFriction == 1)
                 {
-                    onGroundArray[iTer] = true;
+                    onGroundArray[i] = true;
                 }
                 // Skid needs |slip velocity| * 0.07 - 0.3 > 0.2, which means more than about 7.14
                 // slip velocity.
                 angle = Mathf.Abs(allWheels[i].slipVelo) * 0.07f - 0.3f;
-                if (onGroundArray[iTer])
+                if (onGroundArray[i])
                 {
                     onTrack = true;
                 }
-                if (angle > 0.2f && onGroundArray[iTer])
+                if (angle > 0.2f && onGroundArray[i])
                 {
                     isSkid = true;
                 }
-                // A single wheel with zero ertisForce marks the whole car as airborne, so steer
+                // A single wheel with zero normal force marks the whole car as airborne, so steer
                 // help is skipped next frame.
                 if (allWheels[i].GetNormalForce() == 0)
                 {
@@ -578,7 +577,6 @@ public class IRDSCarControllInput : MonoBehaviour {
                     //wheels touch ground (just useful for air control)
                     onGround = false;
                 }
-                iTer++;
             }
 
             // Runs after the wheel loop because it overwrites the brake input just set on one rear
@@ -656,13 +654,13 @@ public class IRDSCarControllInput : MonoBehaviour {
             {
                 // Brake input is capped at 2000 over max handbrake torque. Example: 4000 Nm limits
                 // it to 0.5. A torque of zero makes the cap infinite.
-                allWheels[backRightWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backRightWheel].handBrakeFrictionTorque);
+                allWheels[backRightWheel].brakeInput = Mathf.Clamp(internalEscfactor, 0, 2000 / allWheels[backRightWheel].handBrakeFrictionTorque);
                 escTriggered = true;
             }
 
             if (slipAngle < -3)
             {
-                allWheels[backLeftWheel].brakeInput = Mathf.Clamp(1 * internalEscfactor, 0, 2000 / allWheels[backLeftWheel].handBrakeFrictionTorque);
+                allWheels[backLeftWheel].brakeInput = Mathf.Clamp(internalEscfactor, 0, 2000 / allWheels[backLeftWheel].handBrakeFrictionTorque);
                 escTriggered = true;
             }
 
@@ -786,7 +784,7 @@ public class IRDSCarControllInput : MonoBehaviour {
         Vector3 currentPosition = myTransform.position;
         // The car is moved to the origin with no rotation, so the collider bounds are measured
         // along the car's own axes. The transform is restored afterward.
-        myTransform.rotation = Quaternion.Euler(Vector3.zero);
+        myTransform.rotation = Quaternion.identity;
         myTransform.position = Vector3.zero;
 
         carBounds = new Bounds(myTransform.position, Vector3.zero);

@@ -389,7 +389,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 	public string activateSirenButton = "Siren";
 
 	void Update () {
-		if(IRcci.auto3 && useGearShifter){
+		if(IRcci.autoThrottle && useGearShifter){
 			useGearShifter = false;
 		}
 		// A timeScale of 0 (paused) freezes all input, so the ramps do not jump when the game
@@ -418,8 +418,8 @@ public class IRDSPlayerControls : MonoBehaviour {
 	}
 	/// <summary>
 	/// Reads the steering, throttle, brake, handbrake and clutch axes and buttons, then writes the
-	/// results into IRcci. Steering goes to IRcci only when auto2 is false, brake only when auto1
-	/// is false, and throttle only when auto3 is false.
+	/// results into IRcci. Steering goes to IRcci only when autoSteering is false, brake only when
+	/// autoBrake is false, and throttle only when autoThrottle is false.
 	/// </summary>
 	void CarControllerAnalogueInput(){
 		if(!steerRawInput.analogRawInputs){
@@ -596,13 +596,13 @@ public class IRDSPlayerControls : MonoBehaviour {
 			}
 		}
 		cd.brakeWanted = Mathf.Clamp01(cd.brakeWanted);
-		if(!IRcci.auto2)
+		if(!IRcci.autoSteering)
 			IRcci.innerSteerInput = cd.steerWanted;
-		if(!IRcci.auto1)
+		if(!IRcci.autoBrake)
 			IRcci.innerBrakeInput = cd.brakeWanted;
-		if(!IRcci.auto3)
+		if(!IRcci.autoThrottle)
 			IRcci.throttleInput = throttleRawInput.analogRawInputs ? cd.throttleTimer : cd.throttleWanted;
-		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
+		IRcci.innerHandBrakeInput = cd.handBrakeWanted;
 		float chInput = 0;
 		if(!clutchRawInput.analogRawInputs){
 			chInput = Mathf.Clamp((Input.GetAxis (clutchAxis) + 1) / 2, -1, 1);
@@ -753,13 +753,13 @@ public class IRDSPlayerControls : MonoBehaviour {
 		if(Input.GetKeyDown(startEngineKey)){
 				IRcci.StartEngine();
 		}
-		if(!IRcci.auto2)
+		if(!IRcci.autoSteering)
 			IRcci.innerSteerInput = cd.steerWanted;
-		if(!IRcci.auto1)
+		if(!IRcci.autoBrake)
 			IRcci.innerBrakeInput = cd.brakeWanted;
-		if(!IRcci.auto3)
+		if(!IRcci.autoThrottle)
 			IRcci.throttleInput = cd.throttleTimer;
-		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
+		IRcci.innerHandBrakeInput = cd.handBrakeWanted;
 		IRcci.inputClutch = clutchInput;
 		if(Input.GetKeyDown(activateSirenKey)){
 				if(IRcci.activatePoliceSiren){
@@ -1131,13 +1131,13 @@ public class IRDSPlayerControls : MonoBehaviour {
 				}
 				break;
 		}
-		if(!IRcci.auto2)
+		if(!IRcci.autoSteering)
 			IRcci.innerSteerInput = cd.steerWanted;
-		if(!IRcci.auto1)
+		if(!IRcci.autoBrake)
 			IRcci.innerBrakeInput = cd.brakeWanted;
-		if(!IRcci.auto3)
+		if(!IRcci.autoThrottle)
 			IRcci.throttleInput = cd.throttleTimer;
-		IRcci.innerBrakeInput2 = cd.handBrakeWanted;
+		IRcci.innerHandBrakeInput = cd.handBrakeWanted;
 		IRcci.inputClutch = clutchInput;
 	}
 	/// <summary>

@@ -50,7 +50,7 @@ public class PlayerControlsTests
 		Assert.Equal(0.2f / 1.2f, car.innerSteerInput, Tol);
 		Assert.Equal(0.2f, car.throttleInput, Tol);
 		Assert.Equal(0.2f, car.innerBrakeInput, Tol);
-		Assert.Equal(0.2f, car.innerBrakeInput2, Tol);
+		Assert.Equal(0.2f, car.innerHandBrakeInput, Tol);
 		Assert.Equal(0.8f, car.inputClutch, Tol);
 		Assert.All(scene.manager.OpponentsVar.Select(c => c.GetCarInputs()).Where(c => c != car), ai => Assert.Equal(0f, ai.throttleInput));
 		Hold(true, KeyCode.A);
@@ -184,7 +184,7 @@ public class PlayerControlsTests
 		Assert.Equal(-0.5f, car.innerSteerInput, Tol);
 		Assert.Equal(0.8f, car.throttleInput, Tol);
 		Assert.Equal(0.2f, car.innerBrakeInput, Tol);
-		Assert.Equal(0.8f, car.innerBrakeInput2, Tol);
+		Assert.Equal(0.8f, car.innerHandBrakeInput, Tol);
 		Assert.Equal(0.5f, car.inputClutch, Tol);
 		Input.SetButton("ClutchButton", true);
 		Input.SetButton("Up", true);
