@@ -10,11 +10,8 @@ public class IRDSDrivetrain : MonoBehaviour {
     //-------------------------------------------------------------------------
     // Constants
     //-------------------------------------------------------------------------
-    private const float KILOPASCAL = 6.929883e-05f;
-    /// <summary>
-    /// Despite the name, this is the litres per US gallon factor.
-    /// </summary>
-    private const float PS = 3.7854118f;            //US Gallon to cubic liter
+    private const float FUEL_KG_PER_HP_SECOND = 6.929883e-05f;
+    private const float LITRES_PER_US_GALLON = 3.7854118f;
 	
     //-------------------------------------------------------------------------
     // Variables
@@ -290,7 +287,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 	        engineTorque *= Mathf.Clamp(3f * nitroBoostDurability , 1.1f, float.MaxValue);
 	        // Nitro is used up in proportion to the boosted torque and the durability; lower
 	        // durability is clamped at 0.1 so some use always happens.
-	        nitroFuel -= engineTorque * KILOPASCAL * Time.fixedDeltaTime * Mathf.Clamp(nitroBoostDurability, 0.1f, float.MaxValue) * 10f;
+	        nitroFuel -= engineTorque * FUEL_KG_PER_HP_SECOND * Time.fixedDeltaTime * Mathf.Clamp(nitroBoostDurability, 0.1f, float.MaxValue) * 10f;
 	    } //nitro boost
 
 	    // Torque times angular speed gives watts; dividing by about 745.7 converts to horsepower.
@@ -298,7 +295,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 	    // The fuel tank rigidbody mass stands for the fuel left; it drains in proportion to power
 	    // and never goes below 0.0001.
 	    if (source != null && source.rigidbody.mass>=0.001f && fuelConsume){
-	        source.rigidbody.mass = Mathf.Clamp(source.rigidbody.mass - currentPower * KILOPASCAL * Time.fixedDeltaTime * fuelConsumptionMultiplier,0.0001f,float.MaxValue);
+	        source.rigidbody.mass = Mathf.Clamp(source.rigidbody.mass - currentPower * FUEL_KG_PER_HP_SECOND * Time.fixedDeltaTime * fuelConsumptionMultiplier,0.0001f,float.MaxValue);
 	    }
 	    if (nitroFuel < 0f)
 	    {
@@ -448,7 +445,7 @@ public class IRDSDrivetrain : MonoBehaviour {
 
                 //////////////////////////////SITUATION ONE CLUTCH IN!/////////////////////////////////
 	            
-                float num = (engineTorque - engineFriction) / engineInertia;
+                float engineAcceleration = (engineTorque - engineFriction) / engineInertia;
                 
 	            //this next iteration is revlimit times 0.9 
                 if (engineAngularVelocity * 9.549296f > maxRPM){
@@ -457,7 +454,7 @@ public class IRDSDrivetrain : MonoBehaviour {
                     engineAngularVelocity = maxRPM / 9.549296f * 0.9f;
                 }
 
-                engineAngularVelocity += num * Time.deltaTime;
+                engineAngularVelocity += engineAcceleration * Time.deltaTime;
 	            for (i = 0; i < tyres.Length; i++){
 	                // With the clutch in, the engine adds no inertia or torque to the tyres.
 	                tyres[i].additionalInertia = 0f;
@@ -488,12 +485,12 @@ public class IRDSDrivetrain : MonoBehaviour {
 	            float inverseTyres = 1f/tyres.Length;
 	            float wheelRotationSpeed = 0;
 
-	            float C4 = clutchInput;
+	            float clutchCoupling = clutchInput;
 
 	            // Only an exact 0.3 with the automatic clutch drops the coupling to 0.1.
 	            if (clutchInput == 0.3f && automaticClucth)
 	            {
-	                C4 = 0.1f;
+	                clutchCoupling = 0.1f;
 	            }
 	            for (i = 0; i < tyres.Length; i++)
 	            {
@@ -505,20 +502,20 @@ public class IRDSDrivetrain : MonoBehaviour {
 	            {
 	                // Locking term: a tyre slower than the average of the driven tyres gets extra
 	                // torque, scaled by the lock coefficient of 0 to 100.
-	                float C5 = (wheelRotationSpeed - tyres[i].angularVelocity) * differentialLockCoefficient;
+	                float lockTorque = (wheelRotationSpeed - tyres[i].angularVelocity) * differentialLockCoefficient;
 	                // Engine inertia and friction are split evenly across the driven tyres and
 	                // scaled by clutch engagement.
-	                tyres[i].additionalInertia = engineClucthedIn * inverseTyres * C4;
-	                tyres[i].extraBrakeTorque = engineFriction * Mathf.Abs(rIG) * inverseTyres * C4;
+	                tyres[i].additionalInertia = engineClucthedIn * inverseTyres * clutchCoupling;
+	                tyres[i].extraBrakeTorque = engineFriction * Mathf.Abs(rIG) * inverseTyres * clutchCoupling;
 	                //clutch pressed or not
-                    tyres[i].driveTorque = (engineTorque * rIG * inverseTyres + C5) * C4;
+                    tyres[i].driveTorque = (engineTorque * rIG * inverseTyres + lockTorque) * clutchCoupling;
 	                wheelsAngularRotation += tyres[i].angularVelocity * inverseTyres;
 	            }
                 
-	            float num2=0;
+	            float smoothDampVelocity=0;
 	            // Engine speed is eased toward the speed the wheels impose through the total
 	            // ratio, over about three frames.
-	            engineAngularVelocity = Mathf.SmoothDamp(engineAngularVelocity, wheelRotationSpeed * rIG, ref num2, Time.deltaTime * 3f);
+	            engineAngularVelocity = Mathf.SmoothDamp(engineAngularVelocity, wheelRotationSpeed * rIG, ref smoothDampVelocity, Time.deltaTime * 3f);
 	        }
 
 	        // Keeps the wheel reading positive for negative gear ratios.
@@ -689,117 +686,115 @@ public class IRDSDrivetrain : MonoBehaviour {
 
     //Turbo pressure for the current rpm
 	private float CalcTurbo (){
-	    // This local hides the psi field; this.psi means the configured boost.
-	    float psi;
+	    float boost;
 	    
-	    // Boost rises as a parabola to full psi at turboRPM and stays at full psi above it.
+	    // Boost rises as a parabola to full boost at turboRPM and stays at full boost above it.
 	    if (RPM < turboRPM){
-	        psi = this.psi * (-Sqr(RPM/turboRPM-1)+1);
+	        boost = this.psi * (-Sqr(RPM/turboRPM-1)+1);
 	    }else{
-	        float C1 = this.psi;
-	        psi = C1>0f ? C1 : 0f;
+	        boost = this.psi>0f ? this.psi : 0f;
 	    }
 	    if (RPM > maxRPM)
 	    {
-	        psi = this.psi;    
-	        if (psi < 0f)
+	        boost = this.psi;    
+	        if (boost < 0f)
 	        {
-	            psi = 0f;
+	            boost = 0f;
 	        }
 	    }
 
 	    //Turbo work only if RPM bigger then 0
 	    if (RPM < 0)
 	    {
-	        psi = 0;
+	        boost = 0;
 	    }
-	    return psi;
+	    return boost;
 	}
 	
     //Asigne wheels to drive: 0 front, 1 rear, 2 all wheels
 	public string SetDrivetrain(int pos){
-	    string sirname = "Not Asigned!";
+	    string drivetrainName = "Not Asigned!";
 	    int rear =0;
 	    int front =0;
-	    IRDSCarControllInput wsa = GetComponent(typeof(IRDSCarControllInput)) as IRDSCarControllInput;
-	    if (!wsa){
-	        return sirname;
+	    IRDSCarControllInput carInput = GetComponent(typeof(IRDSCarControllInput)) as IRDSCarControllInput;
+	    if (!carInput){
+	        return drivetrainName;
 	    }
 
-	    foreach (IRDSWheel ws in wsa.allWheels){
+	    foreach (IRDSWheel wheel in carInput.allWheels){
 	        //count the front and rear wheels
-            if (ws.wheelPosition == "FR" || ws.wheelPosition == "FL"){
+            if (wheel.wheelPosition == "FR" || wheel.wheelPosition == "FL"){
                 front ++;
 	        }
-            if (ws.wheelPosition == "RR" || ws.wheelPosition == "RL"){
+            if (wheel.wheelPosition == "RR" || wheel.wheelPosition == "RL"){
                 rear ++;
 	        }
 	    }
         switch (pos){
         case 0:
 	        tyres = new IRDSWheel[front];
-	        sirname = "FWD";
+	        drivetrainName = "FWD";
 	        break;
         case 1:
 	        tyres = new IRDSWheel[rear];
-	        sirname = "RWD";
+	        drivetrainName = "RWD";
 	        break;
         case 2:
 	        // AWD sizes the array from tagged wheels but fills it with every wheel below, so all
 	        // wheels must carry a front or rear tag.
 	        tyres = new IRDSWheel[rear + front];
-	        sirname = "AWD/4x4";
+	        drivetrainName = "AWD/4x4";
 	        break;
 	    }
 	
-	    int epic =0;
-	    foreach (IRDSWheel wsatwo in wsa.allWheels){
+	    int tyreIndex =0;
+	    foreach (IRDSWheel wheel in carInput.allWheels){
 	        switch (pos){
 	        case 0:
-	            if (wsatwo.wheelPosition == "FR" || wsatwo.wheelPosition == "FL") {
-	                tyres[epic] = wsatwo;
-	    	   	   	epic +=1;
+	            if (wheel.wheelPosition == "FR" || wheel.wheelPosition == "FL") {
+	                tyres[tyreIndex] = wheel;
+	    	   	   	tyreIndex +=1;
 	            }
 	            break;
 	        case 1:
-	            if (wsatwo.wheelPosition == "RR" || wsatwo.wheelPosition == "RL") {
-	                tyres[epic] = wsatwo;
-	                epic +=1;
+	            if (wheel.wheelPosition == "RR" || wheel.wheelPosition == "RL") {
+	                tyres[tyreIndex] = wheel;
+	                tyreIndex +=1;
 	            }
 	            break;
 	        case 2:
-	            tyres[epic] = wsatwo;
-	            epic +=1;
+	            tyres[tyreIndex] = wheel;
+	            tyreIndex +=1;
 	            break;
 	        }
 	    }
-	    return sirname;
+	    return drivetrainName;
 	}
 
 	//Gets the drive train
 	public string GetDrivetrain () {
 
-	    int num = 0;
-	    int num2 = 0;
+	    int front = 0;
+	    int rear = 0;
 
-	    foreach (IRDSWheel config in tyres)
+	    foreach (IRDSWheel wheel in tyres)
 	    {
-	        if (config.wheelPosition == "FR" || config.wheelPosition == "FL"){
-	            num ++;
+	        if (wheel.wheelPosition == "FR" || wheel.wheelPosition == "FL"){
+	            front ++;
 	        }
-	        if (config.wheelPosition == "RR" || config.wheelPosition == "RL"){
-	            num2 ++;
+	        if (wheel.wheelPosition == "RR" || wheel.wheelPosition == "RL"){
+	            rear ++;
 	        }
 	    }
-	    if (num > 0 && num2 == 0)
+	    if (front > 0 && rear == 0)
 	    {
 	        return "FWD";
 	    }
-	    if (num == 0 & num2 > 0)
+	    if (front == 0 && rear > 0)
 	    {
 	        return "RWD";
 	    }
-	    if (num > 0 && num2 > 0)
+	    if (front > 0 && rear > 0)
 	    {
 	        return "AWD/4x4";
 	    }
