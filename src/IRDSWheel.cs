@@ -500,11 +500,7 @@ public class IRDSWheel : MonoBehaviour {
     	public bool GetOnGround(){
     	    // Compression is floored at 0, so a wheel touching at full extension reads as not
     	    // grounded.
-    	    if(this.compression != 0){
-    		    return true;
-    	    }else{
-    	        return false;
-    	    }
+    	    return this.compression != 0;
     	}
 	#endregion
 
@@ -549,7 +545,7 @@ public class IRDSWheel : MonoBehaviour {
             }
             // Slip angle is converted from radians to degrees before the A coefficients are
             // applied.
-            slipAngle *= 57.295776f;
+            slipAngle *= Mathf.Rad2Deg;
             float Fz2 = Fz * Fz;
         
             if (suspensionType == SuspensionType.Old) {
@@ -765,7 +761,7 @@ public class IRDSWheel : MonoBehaviour {
         //assign variables
         this.wheelTransform = transform;
         Transform car = transform.root;
-        if ((car != null)) {
+        if (car != null) {
             this.carBody = car.rigidbody;
         }
         this.carInput = car.GetComponent<IRDSCarControllInput>();
@@ -774,9 +770,9 @@ public class IRDSWheel : MonoBehaviour {
         torqueDist = Mathf.Clamp(transform.InverseTransformPoint(carInput.gravityCenter.transform.position).y, 0.05f, 1f);
         
         //Get wheelCollider component and add if missing
-        this.wheelCollider = base.gameObject.GetComponent<WheelCollider>();//Get wheelCollider component
+        this.wheelCollider = gameObject.GetComponent<WheelCollider>();//Get wheelCollider component
         if (this.wheelCollider == null) {//backup no wheelCollider
-            this.wheelCollider = base.gameObject.AddComponent<WheelCollider>();//sets wheelCollider component
+            this.wheelCollider = gameObject.AddComponent<WheelCollider>();//sets wheelCollider component
         }
         
 		
@@ -1020,10 +1016,10 @@ public class IRDSWheel : MonoBehaviour {
     	slipAngle = this.SlipAngle(wMagn);
         slipAngle = Mathf.Clamp(slipAngle, -maxSlipAngle*1.5f, maxSlipAngle*1.5f);
         
-        Vector3 Fy = grip * this.CombinedForce(normalForce, slipRatio, slipAngle);
+        Vector3 tyreForce = grip * this.CombinedForce(normalForce, slipRatio, slipAngle);
         
         // The tyre's reaction torque on the wheel fades in up to 2 m/s.
-        float temp = Mathf.Clamp01(wMagn/2) * Fy.z * radius * Time.deltaTime;
+        float temp = Mathf.Clamp01(wMagn/2) * tyreForce.z * radius * Time.deltaTime;
         
         // While carInput.absTriggered is set, neither drive nor tyre reaction changes the spin.
         // Friction and brakes below still apply.
@@ -1041,7 +1037,7 @@ public class IRDSWheel : MonoBehaviour {
         }
 
         slipVelo = localVelo.magnitude;
-        return Fy;
+        return tyreForce;
     }
 
     // Transform movement control
@@ -1051,9 +1047,8 @@ public class IRDSWheel : MonoBehaviour {
 		float travel = this.suspensionTravel * this.wheelTransform.lossyScale.y;
 		Vector3 pos1 = this.wheelTransform.position;
 	        upVector = this.wheelTransform.up;
-		bool touchingCar;
-        touchingCar = this.wheelCollider.GetGroundHit(out this.wheelHit);
-        if (touchingCar) {
+		bool grounded = this.wheelCollider.GetGroundHit(out this.wheelHit);
+        if (grounded) {
             this.groundNormal = this.wheelHit.normal;
             if (suspensionType == SuspensionType.Old) {
                 calcCamberAngle = currentCamberAngle;
@@ -1286,7 +1281,7 @@ public class IRDSWheel : MonoBehaviour {
         if(skidmarks != null && wheelHit.collider != null && currentMaterial != null){
             // Surface factors are looked up again only when the material changes. In the default
             // case lastMaterial is cleared, so it is looked up every step.
-            if(lastMaterial == null || (lastMaterial != null && lastMaterial != currentMaterial)){
+            if(lastMaterial == null || lastMaterial != currentMaterial){
                 // Index codes: 0 and up is the skidmarks.physicsMaterials list, -1 track, -2
                 // grass, -3 sand, -4 grass-sand, -5 no match.
                 materialIndex = -5;//default material dummy
@@ -1419,7 +1414,7 @@ public class IRDSWheel : MonoBehaviour {
             public float CalcMz() {
                 if (this.wheelCollider.isGrounded) {
                     float fZ = normalForce * 0.001f;
-                    float steerAngle = slipAngle * 57.295776f;
+                    float slipAngleDeg = slipAngle * Mathf.Rad2Deg;
                     float camber = calcCamberAngle;
                     float Fz2 = fZ * fZ;
                     float B = cCoefficients[0];
@@ -1431,7 +1426,7 @@ public class IRDSWheel : MonoBehaviour {
                     float de = cCoefficients[11] * camber + cCoefficients[12] * fZ + cCoefficients[13];
                     float SVCorr = (cCoefficients[14] * Fz2 + cCoefficients[15] * fZ) * camber + cCoefficients[16] * fZ+cCoefficients[17];
         
-                    float y1 = a * Mathf.Sin(B * PseudoAtan(C * (1f - b) * (steerAngle + de) + b * PseudoAtan(C * (steerAngle + de)))) + SVCorr;
+                    float y1 = a * Mathf.Sin(B * PseudoAtan(C * (1f - b) * (slipAngleDeg + de) + b * PseudoAtan(C * (slipAngleDeg + de)))) + SVCorr;
                     
 					if(float.IsNaN(y1)){
 	                    return 0f;
@@ -1448,7 +1443,7 @@ public class IRDSWheel : MonoBehaviour {
                 float ax = Mathf.Abs(x);
                 // Rational approximation of atan. At x = 1 it gives 0.772 against 0.785, and it
                 // tends to ±π/2 for large x.
-                return x * (1f + 1.1f * ax) / (1f + 2.0f * (1.6f * ax + 1.1f * x * x) / 3.14159265f);
+                return x * (1f + 1.1f * ax) / (1f + 2.0f * (1.6f * ax + 1.1f * x * x) / Mathf.PI);
             }
             
                 //pcejka CCoefficients array
@@ -1478,42 +1473,41 @@ public class IRDSWheel : MonoBehaviour {
             #endregion
 
     //sets maximun slip limit based on force
-    private Vector2 CalcMaxLongitudinalLateralSlips(float Fn1) {
-        float slipAngleForceTemp = Fn1;
-        float slipAngleForceTempAngle = 0f;
+    private Vector2 CalcMaxLongitudinalLateralSlips(float load) {
+        float peakForce = 0f;
         Vector2 result = Vector2.zero;
-        float slipAngleD = 0.001f;
-        float slipAngle;
+        float slip = 0.001f;
+        float lateralForce;
 
         // Raises the slip in 0.001 steps until the force stops increasing and keeps the last
         // rising value. Slip is in radians here, because CalcLateralForce converts to degrees. The
         // loop only leaves once a positive peak has been seen, and it has no step limit.
         while (true) {
-            slipAngle = CalcLateralForce(slipAngleForceTemp, slipAngleD, this.currentCamberAngle);
-            if (slipAngleForceTempAngle < slipAngle) {
-                slipAngleForceTempAngle = slipAngle;
-            } else if (slipAngleForceTempAngle > 0f) {
-                result.x = slipAngleD - 0.001f;
+            lateralForce = CalcLateralForce(load, slip, this.currentCamberAngle);
+            if (peakForce < lateralForce) {
+                peakForce = lateralForce;
+            } else if (peakForce > 0f) {
+                result.x = slip - 0.001f;
                 break;
             }
-            slipAngleD += 0.001f;
+            slip += 0.001f;
         }
 
-        slipAngleForceTempAngle = 0f;
-        slipAngleD = 0.001f;
+        peakForce = 0f;
+        slip = 0.001f;
 
-        float a;
+        float longitudinalForce;
         // Same scan for the longitudinal curve, with slip as a ratio (CalcLongitudinalForce turns
         // it into percent). It ends at the first non-increase even if the force is not positive.
         while (true) {
-            a = CalcLongitudinalForce(slipAngleForceTemp, slipAngleD);
-            if (slipAngleForceTempAngle < a) {
-                slipAngleForceTempAngle = a;
+            longitudinalForce = CalcLongitudinalForce(load, slip);
+            if (peakForce < longitudinalForce) {
+                peakForce = longitudinalForce;
             } else {
-                result.y = slipAngleD - 0.001f;
+                result.y = slip - 0.001f;
                 break;
             }
-            slipAngleD += 0.001f;
+            slip += 0.001f;
         }
         return result;
     }
