@@ -12,7 +12,7 @@ public class IRDSPlaceCars : MonoBehaviour
 	public int lastGridPosition;
 	public int playerCounts;
 	public bool[] usedGridPosition;
-	List<string> copPresetNames = new List<string>();
+	List<string> driverNames = new List<string>();
 
 	void Awake()
 	{
@@ -145,19 +145,19 @@ public class IRDSPlaceCars : MonoBehaviour
 		// any car is spawned.
 		wayPointsScript.dnfCarsOnOtherLayer = levelSettings.dnfCarsOnOtherLayer;
 		wayPointsScript.dnfLayer = levelSettings.dnfLayer;
-		IRDSManager speedManager = (transform.root).GetComponent<IRDSManager>();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
 
-		speedManager.raceModes = levelSettings.raceModes;
-		speedManager.lastManStandingIsByTime = levelSettings.lastManStandingIsByTime;
-		speedManager.lastManStandingCounterTime = levelSettings.lastManStandingCounterTime;
+		raceManager.raceModes = levelSettings.raceModes;
+		raceManager.lastManStandingIsByTime = levelSettings.lastManStandingIsByTime;
+		raceManager.lastManStandingCounterTime = levelSettings.lastManStandingCounterTime;
 
 		List<string> copCarsList = new List<string>();
 		// Each list holds the resource paths from the enabled path groups only. They are used
 		// instead of the prefab lists when preloadCarsEnabled is set.
 		CreateCarsList(ref copCarsList, levelSettings.preloadedCopsCarsPath);
 
-		List<string> copCarsNotPreloaded = new List<string>();
-		CreateCarsList(ref copCarsNotPreloaded, levelSettings.preloadedCarsPath);
+		List<string> racingCarsList = new List<string>();
+		CreateCarsList(ref racingCarsList, levelSettings.preloadedCarsPath);
 
 		List<string> carsList = new List<string>();
 		CreateCarsList(ref carsList, levelSettings.preloadedCarsPath);
@@ -199,14 +199,14 @@ public class IRDSPlaceCars : MonoBehaviour
 
 			flag.hitObject = true;
 
-			speedManager.OpponentsVar.Add (flag);
+			raceManager.OpponentsVar.Add (flag);
 		
 		
 		}
 
 		//Load Driver Names
 		for (int i = 0; i < levelSettings.driversNames.Length; i++) {
-			copPresetNames.Add (levelSettings.driversNames [i]);
+			driverNames.Add (levelSettings.driversNames [i]);
 		}
 
 
@@ -234,7 +234,7 @@ public class IRDSPlaceCars : MonoBehaviour
 				levelSettings.raceModes = IRDSManager.RaceModes.Sprint;
 			}
 			
-			speedManager.raceModes = levelSettings.raceModes;
+			raceManager.raceModes = levelSettings.raceModes;
 			stadistics.laps = 1;
 		
 		}
@@ -276,7 +276,7 @@ public class IRDSPlaceCars : MonoBehaviour
 				if (levelSettings.copCarsFolders.Length != 0) {
 					foreach (string copCarsFolder in levelSettings.copCarsFolders) {
 							
-						Object[] copCars = Resources.LoadAll (copCarsFolder, typeof(GameObject)) as Object[];
+						Object[] copCars = Resources.LoadAll (copCarsFolder, typeof(GameObject));
 							
 						for (int i = 0; i < copCars.Length; i++) {
 								
@@ -325,7 +325,7 @@ public class IRDSPlaceCars : MonoBehaviour
 				if (levelSettings.carsFolders.Length != 0) {
 					foreach (string carsFolder in levelSettings.carsFolders) {
 							
-						Object[] cars = Resources.LoadAll (carsFolder, typeof(GameObject)) as Object[];
+						Object[] cars = Resources.LoadAll (carsFolder, typeof(GameObject));
 							
 						for (int i = 0; i < cars.Length; i++) {
 								
@@ -388,8 +388,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		// Without enough names for the AI, the field shrinks to the available names plus the
 		// players.
-		if (maxCars > copPresetNames.Count + 1) {
-			maxCars = copPresetNames.Count + 1 + levelSettings.otherPlayers.Length;
+		if (maxCars > driverNames.Count + 1) {
+			maxCars = driverNames.Count + 1 + levelSettings.otherPlayers.Length;
 		}
 
 
@@ -457,10 +457,10 @@ public class IRDSPlaceCars : MonoBehaviour
 			for (int carCounts = 0; carCounts < maxCars; carCounts++) {
 
 
-				// Holds initCounts at the last name index, so copPresetNames and the per-driver
+				// Holds initCounts at the last name index, so driverNames and the per-driver
 				// arrays indexed with it stay in range. Any extra AI reuse the last entry.
-				if (initCounts >= copPresetNames.Count) {
-					initCounts = copPresetNames.Count - 1;
+				if (initCounts >= driverNames.Count) {
+					initCounts = driverNames.Count - 1;
 				}
 
 
@@ -471,23 +471,23 @@ public class IRDSPlaceCars : MonoBehaviour
 					// AddNewCar from spawning a later car on top of it.
 					usedGridPosition [randomPos1 [playerCounts]] = true;
 
-						#region SleepingCopCopyCodePLAYABLECAR
+						#region PlayableCar
 			
 						
-					GameObject sleepingCopOL = null;
+					GameObject playerCar = null;
 
 					if (playerCounts == 0) {
 						if (levelSettings.preloadCarsEnabled) {
-							sleepingCopOL = Instantiate (GetCar (levelSettings.selectedCar, carsList), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
+							playerCar = Instantiate (GetCar (levelSettings.selectedCar, carsList), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
 			
 							// With unique player cars, the chosen model is taken out of the AI
 							// pool so no AI gets the same car.
 							if (levelSettings.uniquePlayersCars) {
-								copCarsNotPreloaded.Remove (GetCarItem (levelSettings.selectedCar, carsList));
+								racingCarsList.Remove (GetCarItem (levelSettings.selectedCar, carsList));
 							}
 
 						} else {
-							sleepingCopOL = Instantiate (GetCar (levelSettings.selectedCar, listOfCars), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
+							playerCar = Instantiate (GetCar (levelSettings.selectedCar, listOfCars), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
 
 							if (levelSettings.uniquePlayersCars) {
 								listOfRacingCars.Remove (GetCar (levelSettings.selectedCar, listOfCars));
@@ -495,12 +495,12 @@ public class IRDSPlaceCars : MonoBehaviour
 						} 
 					} else {
 						if (levelSettings.preloadCarsEnabled) {
-							sleepingCopOL = Instantiate (GetCar (levelSettings.otherPlayers [playerCounts - 1].selectedCar, carsList), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
+							playerCar = Instantiate (GetCar (levelSettings.otherPlayers [playerCounts - 1].selectedCar, carsList), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
 							if (levelSettings.uniquePlayersCars) {
-								copCarsNotPreloaded.Remove (GetCarItem (levelSettings.otherPlayers [playerCounts - 1].selectedCar, carsList));
+								racingCarsList.Remove (GetCarItem (levelSettings.otherPlayers [playerCounts - 1].selectedCar, carsList));
 							}
 						} else {
-							sleepingCopOL = Instantiate (GetCar (levelSettings.otherPlayers [playerCounts - 1].selectedCar, listOfCars), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
+							playerCar = Instantiate (GetCar (levelSettings.otherPlayers [playerCounts - 1].selectedCar, listOfCars), tempObjects [randomPos1 [playerCounts] + 1].position, tempObjects [randomPos1 [playerCounts] + 1].rotation) as GameObject;
 							if (levelSettings.uniquePlayersCars) {
 								listOfRacingCars.Remove (GetCar (levelSettings.otherPlayers [playerCounts - 1].selectedCar, listOfCars));
 							}
@@ -512,21 +512,21 @@ public class IRDSPlaceCars : MonoBehaviour
 
 
 
-					sleepingCopOL.SetActive (true);
+					playerCar.SetActive (true);
 
 						
-						AddDriverNameLabel(sleepingCopOL);
+						AddDriverNameLabel(playerCar);
 						
-					IRDSCarControllerAI playerControll = sleepingCopOL.GetComponent<IRDSCarControllerAI> ();
-					speedManager.OpponentsVar.Add (playerControll);
+					IRDSCarControllerAI playerControll = playerCar.GetComponent<IRDSCarControllerAI> ();
+					raceManager.OpponentsVar.Add (playerControll);
 							
-					IRDSNavigateTWaypoints playerNavigation = sleepingCopOL.GetComponent<IRDSNavigateTWaypoints> ();
+					IRDSNavigateTWaypoints playerNavigation = playerCar.GetComponent<IRDSNavigateTWaypoints> ();
 					playerNavigation.enabled = true;
-					playerNavigation.SetManager (speedManager);
+					playerNavigation.SetManager (raceManager);
 					playerNavigation.lapCounterWidth = levelSettings.lapCounterWidth;
 
-					IRDSCarControllInput playerInput = sleepingCopOL.GetComponent<IRDSCarControllInput> ();			
-					IRDSPlayerControls playercontrols = sleepingCopOL.GetComponent<IRDSPlayerControls> ();
+					IRDSCarControllInput playerInput = playerCar.GetComponent<IRDSCarControllInput> ();			
+					IRDSPlayerControls playercontrols = playerCar.GetComponent<IRDSPlayerControls> ();
 					playerInput.SetCarPilot(true);
 
 					// Drivetrain settings are only applied to cars that use the built-in physics.
@@ -609,7 +609,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 						
 						if (!playerControll.isExternalCarPhysics) {
-							sleepingCopOL.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
+							playerCar.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
 							playerInput.GetDrivetrain ().automatic = levelSettings.automaticGearShifting;
 							playerInput.GetDrivetrain ().automaticClucth = levelSettings.automaticClutch;
 						}
@@ -628,7 +628,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						// only the first selected colour is used. r.materials returns per-renderer
 						// instances, indexed in step with sharedMaterials, so the prefab's shared
 						// materials are left unchanged.
-						MeshRenderer[] rend = sleepingCopOL.GetComponentsInChildren<MeshRenderer> ();
+						MeshRenderer[] rend = playerCar.GetComponentsInChildren<MeshRenderer> ();
 
 						if (levelSettings.carShader.Length > 0) {
 							foreach (MeshRenderer r in rend) {
@@ -639,13 +639,13 @@ public class IRDSPlaceCars : MonoBehaviour
 										// coloured. Otherwise the standard "_Color" property is
 										// used.
 										if (levelSettings.shaderColorPropertyName.Length != 0) {
-											foreach (string s2 in levelSettings.shaderColorPropertyName) {
-												if (levelSettings.selectedCarColor.Length != 0 && (m.shader.name).ToString () == (s.name).ToString ()) {
-													r.materials [materialCounter].SetColor (s2, levelSettings.selectedCarColor [0]);
+											foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+												if (levelSettings.selectedCarColor.Length != 0 && m.shader.name == s.name) {
+													r.materials [materialCounter].SetColor (propertyName, levelSettings.selectedCarColor [0]);
 												}
 											}
 										} else {
-											if (levelSettings.selectedCarColor.Length != 0 && (m.shader.name).ToString () == (s.name).ToString ()) {
+											if (levelSettings.selectedCarColor.Length != 0 && m.shader.name == s.name) {
 												r.materials [materialCounter].SetColor ("_Color", levelSettings.selectedCarColor [0]);
 											}
 										}
@@ -689,7 +689,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						playerControll.copMode = levelSettings.otherPlayers[playerCounts - 1].imACop;
 						
 						if (!playerControll.isExternalCarPhysics) {
-							sleepingCopOL.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
+							playerCar.GetComponent<IRDSCarDamage> ().disableDamage = levelSettings.disableDamage;
 							playerInput.GetDrivetrain ().automatic = levelSettings.otherPlayers [playerCounts - 1].automaticGearShifting;
 							playerInput.GetDrivetrain ().automaticClucth = levelSettings.otherPlayers [playerCounts - 1].automaticClutch;
 						}
@@ -702,7 +702,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 						loadAI (ref playerControll, levelSettings.otherPlayers [playerCounts - 1].playerName, levelSettings.driverSettings);
 							
-						MeshRenderer[] rend = sleepingCopOL.GetComponentsInChildren<MeshRenderer> ();
+						MeshRenderer[] rend = playerCar.GetComponentsInChildren<MeshRenderer> ();
 							
 						if (levelSettings.carShader.Length > 0) {
 							foreach (MeshRenderer r in rend) {
@@ -710,13 +710,13 @@ public class IRDSPlaceCars : MonoBehaviour
 								foreach (Material m in r.sharedMaterials) {
 									foreach (Shader s in levelSettings.carShader) {
 										if (levelSettings.shaderColorPropertyName.Length != 0) {
-											foreach (string s2 in levelSettings.shaderColorPropertyName) {
-												if (levelSettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
-													r.materials[materialCounter].SetColor(s2, levelSettings.otherPlayers[playerCounts - 1].selectedCarColor[0]);
+											foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+												if (levelSettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0 && m.shader.name == s.name) {
+													r.materials[materialCounter].SetColor(propertyName, levelSettings.otherPlayers[playerCounts - 1].selectedCarColor[0]);
 												}
 											}		
 										} else {
-											if (levelSettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
+											if (levelSettings.otherPlayers[playerCounts - 1].selectedCarColor.Length != 0 && m.shader.name == s.name) {
 												r.materials[materialCounter].SetColor("_Color", levelSettings.otherPlayers[playerCounts - 1].selectedCarColor[0]);
 											}
 										}
@@ -728,7 +728,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 
 					}
-						createDepthPointForCamera (sleepingCopOL.transform);
+						createDepthPointForCamera (playerCar.transform);
 										
 
 						#endregion
@@ -752,7 +752,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 					if (levelSettings.preloadCarsEnabled) {
 						randomCopCount = Random.Range (0, copCarsList.Count);
-						randomCarCount = Random.Range (0, copCarsNotPreloaded.Count);
+						randomCarCount = Random.Range (0, racingCarsList.Count);
 					}
 
 					// Cops spread along the racing line do not take a grid slot.
@@ -760,7 +760,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						usedGridPosition [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts]] = true;
 					}
 
-					GameObject sleepingCopNC;
+					GameObject aiCar;
 					IRDSCarControllerAI tempCarControlAI;
 					IRDSCarControllInput carInputs;
 
@@ -773,18 +773,18 @@ public class IRDSPlaceCars : MonoBehaviour
 							
 							if (levelSettings.assignCarsToAIDrivers) {
 								if (levelSettings.preloadCarsEnabled) {
-									sleepingCopNC =	Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, copCarsList), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+									aiCar =	Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, copCarsList), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 								} else {
-									sleepingCopNC =	Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, listOfCopCars), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+									aiCar =	Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, listOfCopCars), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 								}
 							
 								// copDriverCounts is the next driver entry for cops spawned on the
 								// racing line.
 								copDriverCounts++;
 							} else if (levelSettings.preloadCarsEnabled) {
-								sleepingCopNC = Instantiate (Resources.Load (copCarsList [randomCopCount].Replace("\\", "/")), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (Resources.Load (copCarsList [randomCopCount].Replace("\\", "/")), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							} else {
-								sleepingCopNC = Instantiate (listOfCopCars [randomCopCount], tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (listOfCopCars [randomCopCount], tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							}
 						} else {
 							
@@ -795,26 +795,26 @@ public class IRDSPlaceCars : MonoBehaviour
 							
 							if (levelSettings.assignCarsToAIDrivers) {
 								if (levelSettings.preloadCarsEnabled) {
-									sleepingCopNC = Instantiate (GetCar (levelSettings.carsDrivers [copDriverCounts].car, copCarsList), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
+									aiCar = Instantiate (GetCar (levelSettings.carsDrivers [copDriverCounts].car, copCarsList), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
 								} else {
-									sleepingCopNC = Instantiate (GetCar (levelSettings.carsDrivers [copDriverCounts].car, listOfCopCars), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
+									aiCar = Instantiate (GetCar (levelSettings.carsDrivers [copDriverCounts].car, listOfCopCars), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
 								}
 								copDriverCounts++;
 							} else {
 								if (levelSettings.preloadCarsEnabled) {
-									sleepingCopNC = Instantiate (Resources.Load (copCarsList [randomCopCount].Replace("\\", "/")), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
+									aiCar = Instantiate (Resources.Load (copCarsList [randomCopCount].Replace("\\", "/")), racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
 								} else {
-									sleepingCopNC = Instantiate (listOfCopCars [randomCopCount], racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
+									aiCar = Instantiate (listOfCopCars [randomCopCount], racingLinePoints [counter].position, racingLinePoints [counter].rotation) as GameObject;
 								}
 							}
 							
 						}
 
-						sleepingCopNC.SetActive (true);
+						aiCar.SetActive (true);
 						
-						tempCarControlAI = sleepingCopNC.GetComponent<IRDSCarControllerAI> ();
+						tempCarControlAI = aiCar.GetComponent<IRDSCarControllerAI> ();
 						
-						carInputs = sleepingCopNC.GetComponent<IRDSCarControllInput> ();
+						carInputs = aiCar.GetComponent<IRDSCarControllInput> ();
 						tempCarControlAI.copMode = true;
 						tempCarControlAI.copAgressivenessMultiplier = levelSettings.agresivenessMultiplier;
 						tempCarControlAI.copBrakeRange = levelSettings.copBrakeRange;
@@ -828,44 +828,44 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 						if (levelSettings.assignCarsToAIDrivers) {
 							if (levelSettings.preloadCarsEnabled) {
-								sleepingCopNC = Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, copCarsNotPreloaded), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, racingCarsList), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							} else {
-								sleepingCopNC = Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, listOfRacingCars), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (GetCar (levelSettings.carsDrivers [initCounts].car, listOfRacingCars), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							}
 							
 						} else {
 
 							// Placement stops early when the racing pool is empty, for example
 							// after unique player cars took the last model.
-							if (listOfRacingCars.Count <= 0 && (!levelSettings.preloadCarsEnabled || copCarsNotPreloaded.Count <= 0)) {
+							if (listOfRacingCars.Count <= 0 && (!levelSettings.preloadCarsEnabled || racingCarsList.Count <= 0)) {
 								break;
 
 							}
 
 							if (levelSettings.preloadCarsEnabled) {
-								sleepingCopNC = Instantiate (Resources.Load (copCarsNotPreloaded [randomCarCount].Replace("\\", "/")), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (Resources.Load (racingCarsList [randomCarCount].Replace("\\", "/")), tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							} else {
-								sleepingCopNC = Instantiate (listOfRacingCars [randomCarCount], tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
+								aiCar = Instantiate (listOfRacingCars [randomCarCount], tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].position, tempObjects [randomPos1 [levelSettings.otherPlayers.Length + 1 + initCounts] + 1].rotation) as GameObject;
 							}
 						}
 						
-						sleepingCopNC.SetActive (true);
+						aiCar.SetActive (true);
 						
-						tempCarControlAI = sleepingCopNC.GetComponent<IRDSCarControllerAI> ();
+						tempCarControlAI = aiCar.GetComponent<IRDSCarControllerAI> ();
 						
-						carInputs = sleepingCopNC.GetComponent<IRDSCarControllInput> ();
+						carInputs = aiCar.GetComponent<IRDSCarControllInput> ();
 						
 						tempCarControlAI.copMode = false;
 
 					}
 
-						AddDriverNameLabel(sleepingCopNC);
+						AddDriverNameLabel(aiCar);
 					
-						sleepingCopNC.SetActive (true);
+						aiCar.SetActive (true);
 					
-					IRDSNavigateTWaypoints tempNav = sleepingCopNC.GetComponent<IRDSNavigateTWaypoints> ();
+					IRDSNavigateTWaypoints tempNav = aiCar.GetComponent<IRDSNavigateTWaypoints> ();
 					tempNav.enabled = true;
-					tempNav.SetManager (speedManager);
+					tempNav.SetManager (raceManager);
 					tempNav.lapCounterWidth = levelSettings.lapCounterWidth;
 
 					// AI cars are set with the car pilot and digital control flags false, unlike
@@ -894,7 +894,7 @@ public class IRDSPlaceCars : MonoBehaviour
 						
 					if (!tempCarControlAI.isExternalCarPhysics) {
 						carInputs.GetDrivetrain ().fuelConsumptionMultiplier = levelSettings.fuelComsumptionMultiplier;
-						sleepingCopNC.GetComponent<IRDSCarDamage>().disableDamage = levelSettings.disableDamage;
+						aiCar.GetComponent<IRDSCarDamage>().disableDamage = levelSettings.disableDamage;
 					}
 
 					tempCarControlAI.SetRespawnTimer (levelSettings.respawnTime);
@@ -903,7 +903,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					tempCarControlAI.alwaysRespawn = levelSettings.alwaysRespawnAI;
                     tempCarControlAI.respawnSpeed = levelSettings.respawnSpeed;
 
-					speedManager.OpponentsVar.Add (tempCarControlAI);
+					raceManager.OpponentsVar.Add (tempCarControlAI);
 
 					if (levelSettings.respawnAtWP) {
 						tempCarControlAI.respawnAtWP = true;	
@@ -927,16 +927,16 @@ public class IRDSPlaceCars : MonoBehaviour
 						}
 					} else {
 						
-						loadAI (ref tempCarControlAI, copPresetNames [initCounts], levelSettings.driverSettings);
+						loadAI (ref tempCarControlAI, driverNames [initCounts], levelSettings.driverSettings);
 					}
 					
-					createDepthPointForCamera (sleepingCopNC.transform);
+					createDepthPointForCamera (aiCar.transform);
 					
 					
 					// Cop cars keep their prefab colours unless random cop colours are enabled.
 					// Racing AI are always coloured when their shader matches.
 					if (!wayPointsScript.copModeActive || (wayPointsScript.copModeActive && copCounter >= levelSettings.numberOfCops || wayPointsScript.copModeActive && copCounter < levelSettings.numberOfCops && levelSettings.useRandomCopCarsColors)) {
-						MeshRenderer[] rend = sleepingCopNC.GetComponentsInChildren<MeshRenderer> ();
+						MeshRenderer[] rend = aiCar.GetComponentsInChildren<MeshRenderer> ();
 						
 						if (levelSettings.carShader.Length > 0) {
 							foreach (MeshRenderer r in rend) {
@@ -945,16 +945,16 @@ public class IRDSPlaceCars : MonoBehaviour
 								foreach (Material m in r.sharedMaterials) {
 									
 									foreach (Shader s in levelSettings.carShader) {
-										if ((m.shader.name).ToString() == (s.name).ToString()) {
+										if (m.shader.name == s.name) {
 											
 											if (levelSettings.shaderColorPropertyName.Length != 0) {
-												foreach (string s2 in levelSettings.shaderColorPropertyName) {
+												foreach (string propertyName in levelSettings.shaderColorPropertyName) {
 													if (levelSettings.assignCarsToAIDrivers) {
-														r.materials [materialCounter].SetColor (s2, levelSettings.carsDrivers [initCounts].carColor);
+														r.materials [materialCounter].SetColor (propertyName, levelSettings.carsDrivers [initCounts].carColor);
 													} else if (levelSettings.carAiColors.Length > initCounts) {
 														// The AI colour comes from carAiColors at the same
 														// index as the driver name.
-														r.materials [materialCounter].SetColor (s2, levelSettings.carAiColors [initCounts]);
+														r.materials [materialCounter].SetColor (propertyName, levelSettings.carAiColors [initCounts]);
 													}															
 												}
 											} else {
@@ -974,7 +974,7 @@ public class IRDSPlaceCars : MonoBehaviour
 					
 					initCounts++;
 					
-				}//PLAYABLE CAR
+				}//AI DRIVERS
 					
 					// pitNumber and lastGridPosition keep counting from here when AddNewCar adds
 					// cars later.
@@ -1006,7 +1006,7 @@ public class IRDSPlaceCars : MonoBehaviour
 	/// </summary>
 	Vector3 ObjectSize(GameObject obj) {
 		
-		obj.transform.rotation = Quaternion.Euler (Vector3.zero);
+		obj.transform.rotation = Quaternion.identity;
 		obj.transform.position =  Vector3.zero;
 		
 	    Bounds bound = new Bounds(obj.transform.position, Vector3.zero);
@@ -1066,10 +1066,10 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	/// <summary>
 	/// Fills randomPos1 with one grid slot per car in placement order. Entries 0 to numberOfPlayers
-	/// - 1 belong to the players (main player first), and the AI cars follow. When flag is true the
+	/// - 1 belong to the players (main player first), and the AI cars follow. When randomGrid is true the
 	/// slots are drawn at random; otherwise they come from the configured gridPosNumber values.
 	/// </summary>
-	void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool flag) {
+	void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool randomGrid) {
 
 
 		// The AI count is capped so that players plus AI never exceed maxCars. Example: maxCars 6,
@@ -1092,7 +1092,7 @@ public class IRDSPlaceCars : MonoBehaviour
 			size = size - levelSettings.numberOfCops;
 		}
 
-		if (flag) {
+		if (randomGrid) {
 
 			int counter = 0;
 			
@@ -1153,9 +1153,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 			foreach (int t in randomGridPos) {
 			
-				int a2 = t;
-			
-				randomPos1.Add (a2);
+				randomPos1.Add (t);
 
 			}
 
@@ -1227,12 +1225,12 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		for (int i = 0; i < cars.Count; i++) {
 			if (cars[i].name == carName) {
-				return cars[i] as Object;
+				return cars[i];
 			}
 		}
 
 		if (cars != null && cars.Count > 0) {
-			return cars[0] as Object;
+			return cars[0];
 		}
 
 		return null;
@@ -1477,22 +1475,22 @@ public class IRDSPlaceCars : MonoBehaviour
 					
 
 					if (levelSettings.shaderColorPropertyName.Length != 0) {
-						foreach (string s2 in levelSettings.shaderColorPropertyName) {
-							if (controls.selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
-								m.SetColor(s2, controls.selectedCarColor[0]);
+						foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+							if (controls.selectedCarColor.Length != 0 && m.shader.name == s.name) {
+								m.SetColor(propertyName, controls.selectedCarColor[0]);
 							}
 						}
-					} else if (controls.selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
+					} else if (controls.selectedCarColor.Length != 0 && m.shader.name == s.name) {
 						m.SetColor("_Color", controls.selectedCarColor[0]);
 					}
 				}
 			}
 		}
 
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
 		IRDSNavigateTWaypoints newPlayerNavigation = playerControll.GetComponent<IRDSNavigateTWaypoints> ();
 		newPlayerNavigation.enabled = true;
-		newPlayerNavigation.SetManager (speedManager);
+		newPlayerNavigation.SetManager (raceManager);
 		newPlayerNavigation.lapCounterWidth = levelSettings.lapCounterWidth;
 		
 		return playerControll;
@@ -1516,13 +1514,13 @@ public class IRDSPlaceCars : MonoBehaviour
 		}
 
 
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
-		IRDSCarControllerAI[] Opponents = speedManager.OpponentsVar.ToArray();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
+		IRDSCarControllerAI[] Opponents = raceManager.OpponentsVar.ToArray();
 
 		// The Contains checks let a car that is already registered pass through without being
 		// listed twice.
-		if (!speedManager.OpponentsVar.Contains (player)) {
-			speedManager.OpponentsVar.Add (player);
+		if (!raceManager.OpponentsVar.Contains (player)) {
+			raceManager.OpponentsVar.Add (player);
 
 		}
 		
@@ -1629,12 +1627,12 @@ public class IRDSPlaceCars : MonoBehaviour
 					
 
 					if (levelSettings.shaderColorPropertyName.Length != 0) {
-						foreach (string s2 in levelSettings.shaderColorPropertyName) {
-							if (controls.selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
-								m.SetColor(s2, controls.selectedCarColor[0]);
+						foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+							if (controls.selectedCarColor.Length != 0 && m.shader.name == s.name) {
+								m.SetColor(propertyName, controls.selectedCarColor[0]);
 							}
 						}
-					} else if (controls.selectedCarColor.Length != 0 && (m.shader.name).ToString() == (s.name).ToString()) {
+					} else if (controls.selectedCarColor.Length != 0 && m.shader.name == s.name) {
 						m.SetColor("_Color", controls.selectedCarColor[0]);
 					}
 				}
@@ -1644,7 +1642,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		IRDSNavigateTWaypoints newPlayerNavigation = player.GetComponent<IRDSNavigateTWaypoints> ();
 		newPlayerNavigation.enabled = true;
-		newPlayerNavigation.SetManager (speedManager);
+		newPlayerNavigation.SetManager (raceManager);
 		newPlayerNavigation.lapCounterWidth = levelSettings.lapCounterWidth;
 		
 		return player;
@@ -1800,10 +1798,10 @@ public class IRDSPlaceCars : MonoBehaviour
 		foreach (MeshRenderer r in rend) {
 			foreach (Material m in r.materials) {
 				foreach (Shader s in levelSettings.carShader) {
-					if ((m.shader.name).ToString() == (s.name).ToString()) {
+					if (m.shader.name == s.name) {
 						if (levelSettings.shaderColorPropertyName.Length != 0) {
-							foreach (string s2 in levelSettings.shaderColorPropertyName) {
-								m.SetColor (s2, carColor);
+							foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+								m.SetColor (propertyName, carColor);
 							}
 						} else {
 							m.SetColor ("_Color", carColor);
@@ -1814,10 +1812,10 @@ public class IRDSPlaceCars : MonoBehaviour
 		}
 		
 		
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
 		IRDSNavigateTWaypoints newPlayerNavigation = AIDriver.GetComponent<IRDSNavigateTWaypoints> ();
 		newPlayerNavigation.enabled = true;
-		newPlayerNavigation.SetManager (speedManager);
+		newPlayerNavigation.SetManager (raceManager);
 		newPlayerNavigation.lapCounterWidth = levelSettings.lapCounterWidth;
 		
 		return AIDriver;
@@ -1842,10 +1840,10 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		IRDSCarControllerAI[] Opponents = transform.root.GetComponent<IRDSManager>().OpponentsVar.ToArray();
 		
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
 		
-		if (!speedManager.OpponentsVar.Contains (AI)) {
-			speedManager.OpponentsVar.Add (AI);
+		if (!raceManager.OpponentsVar.Contains (AI)) {
+			raceManager.OpponentsVar.Add (AI);
 
 		}
 		
@@ -1929,11 +1927,11 @@ public class IRDSPlaceCars : MonoBehaviour
 				foreach (Shader s in levelSettings.carShader) {
 					
 					
-					if ((m.shader.name).ToString() == (s.name).ToString()) {
+					if (m.shader.name == s.name) {
 						
 						if (levelSettings.shaderColorPropertyName.Length != 0) {
-							foreach (string s2 in levelSettings.shaderColorPropertyName) {
-								m.SetColor (s2, carColor);
+							foreach (string propertyName in levelSettings.shaderColorPropertyName) {
+								m.SetColor (propertyName, carColor);
 							}
 						} else {
 							m.SetColor ("_Color", carColor);
@@ -1950,7 +1948,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		
 		IRDSNavigateTWaypoints newPlayerNavigation = AI.GetComponent<IRDSNavigateTWaypoints> ();
 		newPlayerNavigation.enabled = true;
-		newPlayerNavigation.SetManager (speedManager);
+		newPlayerNavigation.SetManager (raceManager);
 		newPlayerNavigation.lapCounterWidth = levelSettings.lapCounterWidth;
 		
 		return AI;
@@ -1993,11 +1991,11 @@ public class IRDSPlaceCars : MonoBehaviour
 		tempObstacleInput.SetCarPilot(false);
 		tempObstacle.enabled = true;
 		
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
 
 		IRDSNavigateTWaypoints tempObstacleNavigation = tempObstacle.GetComponent<IRDSNavigateTWaypoints> ();
 		tempObstacleNavigation.enabled = true;
-		tempObstacleNavigation.SetManager (speedManager);
+		tempObstacleNavigation.SetManager (raceManager);
 
 		return tempObstacle;
 		
@@ -2019,7 +2017,7 @@ public class IRDSPlaceCars : MonoBehaviour
 		tempObj.SetActive (true);
 		IRDSCarControllerAI tempAI = tempObj.GetComponent<IRDSCarControllerAI> ();
 
-		if (!((bool)tempAI)) {
+		if (!tempAI) {
 			tempAI = tempObj.AddComponent<IRDSCarControllerAI>();
 		}
 
@@ -2076,9 +2074,9 @@ public class IRDSPlaceCars : MonoBehaviour
 
 				if (newAIRacer) {
 
-					IRDSManager speedManager = transform.root.GetComponentInChildren<IRDSManager>();
-					if (!speedManager.OpponentsVar.Contains (newAIRacer)) {
-						speedManager.OpponentsVar.Add (newAIRacer);
+					IRDSManager raceManager = transform.root.GetComponentInChildren<IRDSManager>();
+					if (!raceManager.OpponentsVar.Contains (newAIRacer)) {
+						raceManager.OpponentsVar.Add (newAIRacer);
 
 					}
 					
@@ -2151,18 +2149,18 @@ public class IRDSPlaceCars : MonoBehaviour
 			return false;
 		}
 
-		bool flag = false;
+		bool removed = false;
 
 		foreach (IRDSCarControllerAI opponent in Opponents) {
 			if (car.GetInstanceID() != opponent.GetInstanceID()) {
 			
-				flag |= opponent.opponents.Remove(car);
+				removed |= opponent.opponents.Remove(car);
 
-				Debug.Log(flag);
+				Debug.Log(removed);
 
 				opponent.UpdateOppQuantity ();
 			
-				Debug.Log(flag);
+				Debug.Log(removed);
 				Debug.Break();
 			}
 		}
@@ -2181,7 +2179,7 @@ public class IRDSPlaceCars : MonoBehaviour
 
 		// The grid slot and pit counters are only released when the car was in another car's
 		// opponent list.
-		if (flag) {
+		if (removed) {
 			lastGridPosition--;
 			pitNumber--;
 			usedGridPosition[car.myGridPosition] = false;
@@ -2214,9 +2212,9 @@ public class IRDSPlaceCars : MonoBehaviour
 		IRDSCarControllerAI[] Opponents = transform.root.GetComponent<IRDSManager>().OpponentsVar.ToArray();
 
 
-		IRDSManager speedManager = transform.root.GetComponent<IRDSManager>();
-		if (!speedManager.OpponentsVar.Contains (car)) {
-			speedManager.OpponentsVar.Add (car);
+		IRDSManager raceManager = transform.root.GetComponent<IRDSManager>();
+		if (!raceManager.OpponentsVar.Contains (car)) {
+			raceManager.OpponentsVar.Add (car);
 		}
 		
 		foreach (IRDSCarControllerAI opponent in Opponents) {
