@@ -122,7 +122,7 @@ public class IRDSStatistics : MonoBehaviour
     /// compares it against lapLast.
     /// </summary>
     public float lastTimeCalled = 0.2f;
-    private float lastTimeCalled2;
+    private float lastRedrawTime;
     private AudioSource audioSource;
     private AudioSource audioSource2;
     public GUIText positionLabel;
@@ -132,10 +132,10 @@ public class IRDSStatistics : MonoBehaviour
     public GUIText positionLabelText;
     public Font positionFont;
     public int positionFontSize;
-    public Vector2 positionLabelOffset = new Vector2(0,0);
+    public Vector2 positionLabelOffset = Vector2.zero;
     public Font positionLabelFont;
     public int positionLabelFontSize;
-    public Vector2 positionLabelTextOffset = new Vector2(0, 0);
+    public Vector2 positionLabelTextOffset = Vector2.zero;
     /// <summary>
     /// Static and shared by all instances. It is set from outside through SetCurrentCar. Most of
     /// Update does nothing while it is null.
@@ -145,12 +145,12 @@ public class IRDSStatistics : MonoBehaviour
     public GUIText lapLabelText;
     public Font lapFont;
     public int lapFontSize;
-    public Vector2 lapLabelOffset = new Vector2(0, 0);
+    public Vector2 lapLabelOffset = Vector2.zero;
     public Font carLapFont;
     public int carLapFontSize;
     public Color carLapColor;
-    public Vector2 carLapLabelOffset = new Vector2(0, 0);
-    private int waitingSeconds1;
+    public Vector2 carLapLabelOffset = Vector2.zero;
+    private int countdownSecond;
     /// <summary>
     /// Stays false for the whole countdown. startRace sets it to true on the "go" second, and only
     /// then does the lap timer run.
@@ -161,7 +161,7 @@ public class IRDSStatistics : MonoBehaviour
     /// wide gives 1.28, so a 10-pixel font becomes 12.
     /// </summary>
     private float wPC;
-    public Vector2 terrainSize = new Vector2(0f, 0f);
+    public Vector2 terrainSize = Vector2.zero;
     public bool reverseCountDown = true;
     public int startCounterTime = 3;
     public string goText = "Race!";
@@ -171,7 +171,7 @@ public class IRDSStatistics : MonoBehaviour
     public int lapTimeFontSize;
     public Font lapTimeFont;
     public Color lapColor = Color.white;
-    public Vector2 lapTimeLabelOffset = new Vector2(0,0);
+    public Vector2 lapTimeLabelOffset = Vector2.zero;
     private int currentPosition;
     private bool standingsGUIsActivated;
     private float offsetMiniMapTexW;
@@ -181,10 +181,10 @@ public class IRDSStatistics : MonoBehaviour
     private float _minimapStandingTexturesSize;
     private string lapTime;
     private int days;
+    private int hours;
     private int minutes;
-    private int seconds2;
     private int seconds;
-    private int parts;
+    private int milliseconds;
     public int lastCount;
     /// <summary>
     /// Per-element switch for the wPC-based vertical scaling, indexed by element. 0 is the lap
@@ -299,7 +299,7 @@ public class IRDSStatistics : MonoBehaviour
         bool rem = opponents.Remove(Opp);
         if (rem)
             RemoveOpponentVars();
-        return (rem);
+        return rem;
     }
     public int GetCarPosition(IRDSCarControllerAI carToFind)
     {
@@ -369,7 +369,7 @@ public class IRDSStatistics : MonoBehaviour
         getOpponentsVars();
         
         // Get the Timer start time
-        lastTimeCalled2 = TimerStart();
+        lastRedrawTime = TimerStart();
         // The countdown is measured from this moment. The GUI stays hidden until the camera has a
         // target.
         startTimerTime = TimerStart();
@@ -400,16 +400,16 @@ public class IRDSStatistics : MonoBehaviour
         // free camera is active.
         if (Time.timeScale != 0 && !IRDSCarCamera.selectVar && !carCamera.freeCamera)
         {
-            if (getCanRace == false)
+            if (!getCanRace)
             {
                 
                 if (carCamera.target != null)
                 {
                     // startRace returns the rounded countdown second. It is kept so the post-start
                     // branch can hide the text.
-                    waitingSeconds1 = startRace(waitingSeconds1);
+                    countdownSecond = startRace(countdownSecond);
 
-                    if (carCamera.target && standingsGUIsActivated != true)
+                    if (carCamera.target && !standingsGUIsActivated)
                     {
                         standingsGUIsActivated = true;
                         activateGUI();
@@ -420,15 +420,15 @@ public class IRDSStatistics : MonoBehaviour
             {
                 // Keeps counting from the countdown start. The "go" text is hidden once more than
                 // startCounterTime + 1 seconds have passed.
-                waitingSeconds1 = Mathf.RoundToInt(getEllapsedTime(startTimerTime)) % 60;
-                if (waitingSeconds1 > (startCounterTime + 1))
+                countdownSecond = Mathf.RoundToInt(getEllapsedTime(startTimerTime)) % 60;
+                if (countdownSecond > (startCounterTime + 1))
                 {
                     carCamera.infoText.enabled = false;
                 }
                 CheckOtherTexturesStatus();
                 
             }
-            lapLast = getEllapsedTime(lastTimeCalled2);
+            lapLast = getEllapsedTime(lastRedrawTime);
             // The sort must run before drawPlayersStats, which turns each list index into
             // racePosition.
             opponents.Sort(new Comparison<IRDSCarControllerAI>(compareOppPosition));
@@ -439,7 +439,7 @@ public class IRDSStatistics : MonoBehaviour
                 // text rebuilding. The position and lap time still update every frame.
                 if (lapLast > lastTimeCalled)
                 {
-                    lastTimeCalled2 = TimerStart();
+                    lastRedrawTime = TimerStart();
                     // The lap label is rewritten only when the lap changes. currentCarLastLap is
                     // never assigned in this class, so it holds whatever value it was given
                     // elsewhere.
@@ -576,18 +576,18 @@ public class IRDSStatistics : MonoBehaviour
 
         // Rounded and not floored, so each step begins half a second early. The modulo keeps the
         // value in the range 0–59.
-        int waitingSeconds1 = Mathf.RoundToInt(ellasedTime) % 60;
+        int countdownSecond = Mathf.RoundToInt(ellasedTime) % 60;
         if (reverseCountDown)
         {
-            carCamera.infoText.text = (1 + startCounterTime - waitingSeconds1).ToString();
+            carCamera.infoText.text = (1 + startCounterTime - countdownSecond).ToString();
         }
         else
         {
-            carCamera.infoText.text = waitingSeconds1.ToString();
+            carCamera.infoText.text = countdownSecond.ToString();
         }
         // The race start happens on the frame that first reaches this second. After that
         // getCanRace is true, so Update stops calling this method.
-        if (waitingSeconds1 == (startCounterTime + 1))
+        if (countdownSecond == (startCounterTime + 1))
         {
             if (!audioSource.isPlaying)
             {
@@ -606,29 +606,29 @@ public class IRDSStatistics : MonoBehaviour
             }
 
         }
-        else if (waitingSeconds1 > (startCounterTime + 2))
+        else if (countdownSecond > (startCounterTime + 2))
         {
             carCamera.infoText.enabled = true;
         }
-        else if (waitingSeconds1 < 1)
+        else if (countdownSecond < 1)
         {
             carCamera.infoText.enabled = false;
         }
-        else if (waitingSeconds1 >= 1)
+        else
         {
             carCamera.infoText.enabled = true;
         }
 
         // One beep when the shown second changes, except on the "go" second, which has its own
         // sound above.
-        if (lastCount != waitingSeconds1)
+        if (lastCount != countdownSecond)
         {
-            if (waitingSeconds1 != (startCounterTime + 1))
+            if (countdownSecond != (startCounterTime + 1))
                 audioSource2.Play();
         }
 
-        lastCount = waitingSeconds1;
-        return waitingSeconds1;
+        lastCount = countdownSecond;
+        return countdownSecond;
     }
     public void createMinimap()
     {
@@ -705,11 +705,11 @@ public class IRDSStatistics : MonoBehaviour
         lapTimeLabel.fontSize = Mathf.FloorToInt(lapTimeFontSize * wPC);
         if (Application.isPlaying)
         {
-            lapTimeLabel.guiText.material.color = lapColor;
+            lapTimeLabel.material.color = lapColor;
         }
         // The vertical space is reduced by the scaled font height so a fraction of 1 still keeps
         // the text on screen.
-        lapTimeLabel.guiText.pixelOffset = new Vector2(xRes * lapTimeLabelOffset.x, ((yRes - Mathf.FloorToInt(lapTimeFontSize * wPC)) * (lapTimeLabelOffset.y * (stickTogether[4] ? wPC*1000f / yRes : 1))));
+        lapTimeLabel.pixelOffset = new Vector2(xRes * lapTimeLabelOffset.x, ((yRes - Mathf.FloorToInt(lapTimeFontSize * wPC)) * (lapTimeLabelOffset.y * (stickTogether[4] ? wPC*1000f / yRes : 1))));
     }
     public void deactivateGUI() 
     {
@@ -761,7 +761,7 @@ public class IRDSStatistics : MonoBehaviour
         }
         // This line subtracts the unscaled lapFontSize. The other labels subtract the font size
         // times wPC.
-        lapLabelText.pixelOffset = new Vector2(lapLabelOffset.x * xRes, lapLabelOffset.y * (stickTogether[0] ? wPC*1000f / yRes : 1) * (yRes - Mathf.FloorToInt(lapFontSize)));
+        lapLabelText.pixelOffset = new Vector2(lapLabelOffset.x * xRes, lapLabelOffset.y * (stickTogether[0] ? wPC*1000f / yRes : 1) * (yRes - lapFontSize));
         lapLabelText.alignment = TextAlignment.Left;
         carLapLabel.transform.position = new Vector3(0, 0, carLapLabel.transform.position.z);
         carLapLabel.transform.localScale = Vector3.zero;
@@ -808,7 +808,7 @@ public class IRDSStatistics : MonoBehaviour
         // Measured from the current car's own start time, which startRace sets to the moment of
         // "go".
         timeFormat(Time.time - currentCar.GetStartTime(), out lapTime);
-        lapTimeLabel.guiText.text = laptimeText + lapTime;
+        lapTimeLabel.text = laptimeText + lapTime;
     }
     #endregion
     #region Position Methods
@@ -1197,7 +1197,6 @@ public class IRDSStatistics : MonoBehaviour
                 }
                 else
                 {
-                    timeFormat(enemy.GetEllapsedTime(), out lapTime);
                     displayedText.Append(lapTime);
                 }
             }
@@ -1264,22 +1263,22 @@ public class IRDSStatistics : MonoBehaviour
     /// </summary>
     void timeFormat(float ellapsedTime, out string timeCounter)
     {
-        minutes = Mathf.FloorToInt(ellapsedTime / 3600);
-        seconds2 = Mathf.FloorToInt((ellapsedTime - minutes * 3600) / 60f);
-        seconds = Mathf.FloorToInt(ellapsedTime - minutes * 3600 - seconds2 * (60f));
-        parts = Mathf.FloorToInt(((ellapsedTime - minutes * 3600 - seconds2 * (60f) - seconds) * 1000));
+        hours = Mathf.FloorToInt(ellapsedTime / 3600);
+        minutes = Mathf.FloorToInt((ellapsedTime - hours * 3600) / 60f);
+        seconds = Mathf.FloorToInt(ellapsedTime - hours * 3600 - minutes * 60f);
+        milliseconds = Mathf.FloorToInt(((ellapsedTime - hours * 3600 - minutes * 60f - seconds) * 1000));
 
         if (days == 0)
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:000}", minutes, seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:000}", hours, minutes, seconds, milliseconds);
         }
-        if (minutes == 0)
+        if (hours == 0)
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:000}", seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:000}", minutes, seconds, milliseconds);
         }
         else
         {
-            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:000}", days, minutes, seconds2, seconds, parts);
+            timeCounter = String.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:000}", days, hours, minutes, seconds, milliseconds);
         }
     }
 
@@ -1388,7 +1387,7 @@ public class IRDSStatistics : MonoBehaviour
     public void EditorUpdate(Vector2 sceneScreen)
     {
 
-        wPC = (float)sceneScreen.x / 1500.0f;
+        wPC = sceneScreen.x / 1500.0f;
         xRes = sceneScreen.x;
         yRes = sceneScreen.y;
 
