@@ -79,10 +79,10 @@ public class IRDSCarCamera : MonoBehaviour {
 	}
 	
 	public bool RemoveOpponent(IRDSCarControllInput Opp){
-		bool k=allTargets.Remove(Opp);
+		bool removed=allTargets.Remove(Opp);
 		initializeViews();
 		changeTarget();
-		return k;
+		return removed;
 	}
 	
 	/// <summary>
@@ -179,7 +179,7 @@ public class IRDSCarCamera : MonoBehaviour {
 	
 	int currentWaypoint=0;
 	int lastCamPoint=0;
-	Vector3 sInitialView = new Vector3(0, 0, 0);
+	Vector3 sInitialView = Vector3.zero;
 	Vector3 resultInitialView;
 	GameObject sInitialViewObject;
 	
@@ -269,7 +269,7 @@ public class IRDSCarCamera : MonoBehaviour {
 		{
 			foreach (IRDSCarControllInput car in allTargets)
 			{
-				if (car.GetComponent<IRDSCarControllInput>().GetCarPilot())
+				if (car.GetCarPilot())
 				{
 					startTarget = car.transform;
 					currentTargetIndex = index;
@@ -398,7 +398,7 @@ public class IRDSCarCamera : MonoBehaviour {
 			// Field of view narrows as the car gets nearer the roadside camera: at half of
 			// zoomingDistance, zoom is 0.5 and FOV sits midway between zoomFactorMin and
 			// zoomFactorMax.
-			float zoom = 1.0f - Mathf.Clamp01(target.transform.InverseTransformPoint(camera.transform.position).magnitude / zoomingDistance);
+			float zoom = 1.0f - Mathf.Clamp01(target.InverseTransformPoint(camera.transform.position).magnitude / zoomingDistance);
 			camera.fieldOfView = Mathf.Lerp(zoomFactorMin, zoomFactorMax, zoom);
 			if (roadCamPoints != null)
 				NavigateToRoadpoints();
@@ -519,7 +519,7 @@ public class IRDSCarCamera : MonoBehaviour {
 			if (!overrideCollisionCorrection)
 			{
 				// Subtracting (0, -height, 0) raises the line start by height above the target.
-				Vector3 lineStart = target.transform.position - new Vector3(0, -height, 0);
+				Vector3 lineStart = target.position - new Vector3(0, -height, 0);
 				RaycastHit hit;
 				if (Physics.Linecast(lineStart, transform.position, out hit, obstructionLayers) && hit.transform != target)
 				{
@@ -580,7 +580,6 @@ public class IRDSCarCamera : MonoBehaviour {
 			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			distance = cameraPositions[currentTargetIndex, currentView].b;
 			rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
-			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 			if (!roadCamera)
 			{
@@ -616,7 +615,6 @@ public class IRDSCarCamera : MonoBehaviour {
 					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 					distance = cameraPositions[currentTargetIndex, currentView].b;
 					rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
-					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 					IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 					if (!roadCamera)
 					{
@@ -655,7 +653,6 @@ public class IRDSCarCamera : MonoBehaviour {
 					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 					distance = cameraPositions[currentTargetIndex, currentView].b;
 					rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
-					heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 					IRDSStatistics.SetCurrentCar(allTargets[currentTargetIndex].GetComponent<IRDSCarControllerAI>());
 					if (!roadCamera)
 					{
@@ -714,7 +711,7 @@ public class IRDSCarCamera : MonoBehaviour {
 			// first.
 			for (int p = 1; p < points.Length; p++)
 			{
-				roadCamPoints.Add(points[p].transform);
+				roadCamPoints.Add(points[p]);
 			}
 		}
 	}
@@ -818,7 +815,6 @@ public class IRDSCarCamera : MonoBehaviour {
 			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			distance = cameraPositions[currentTargetIndex, currentView].b;
 			rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
-			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			distanceSides = cameraPositions[currentTargetIndex, currentView].distanceSides;
 			sidesDamping = cameraPositions[currentTargetIndex, currentView].sidesDamping;
 			camera.fieldOfView = cameraPositions[currentTargetIndex, currentView].fieldOfView;
@@ -853,7 +849,6 @@ public class IRDSCarCamera : MonoBehaviour {
 			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			distance = cameraPositions[currentTargetIndex, currentView].b;
 			rotationDamping = cameraPositions[currentTargetIndex, currentView].B;
-			heightDamping = cameraPositions[currentTargetIndex, currentView].a;
 			distanceSides = cameraPositions[currentTargetIndex, currentView].distanceSides;
 			sidesDamping = cameraPositions[currentTargetIndex, currentView].sidesDamping;
 			

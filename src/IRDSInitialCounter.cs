@@ -16,7 +16,7 @@ public class IRDSInitialCounter : MonoBehaviour {
     //Font color
     public Color fontColor;
     //Modificator keeps it always uniform regardless resolution
-    private float SCALE;
+    private float scale;
     
     //Indicates if to do a countdown
     public bool doCountDown;
@@ -33,7 +33,7 @@ public class IRDSInitialCounter : MonoBehaviour {
             // screen becomes floor(40*1.08) = 43.
             activateGUI();
             //calculate initial scale
-            SCALE = Mathf.Min(((float)Screen.width) / 1000, ((float)Screen.height) / 1000);
+            scale = Mathf.Min(((float)Screen.width) / 1000, ((float)Screen.height) / 1000);
             //apply font settings
             applyModifications();
         }
@@ -58,25 +58,25 @@ public class IRDSInitialCounter : MonoBehaviour {
         //check if we are running the game
         if (!Application.isPlaying){
             //calculate scale according do scene size
-            SCALE = Mathf.Min(((float)sceneScreen.x) / 1000, ((float)sceneScreen.y) / 1000);
+            scale = Mathf.Min(sceneScreen.x / 1000, sceneScreen.y / 1000);
         }else{
             //set font color
             guiText.material.color  = fontColor;
         }
         //set font size
-        guiText.fontSize = Mathf.FloorToInt(((float)fontSize) * SCALE);
+        guiText.fontSize = Mathf.FloorToInt(fontSize * scale);
     }
 
     //enable guiText
     public void activateGUI()
     {
-        ((GUIText)GetComponent(typeof(GUIText))).enabled = true;
+        guiText.enabled = true;
     }
 
     //disable guiText
     public void deactivateGUI()
     {
-        ((GUIText)GetComponent(typeof(GUIText))).enabled = false;
+        guiText.enabled = false;
         //while playing also deactivate the gameobject, in edit mode keep it active
         if(!doCountDown && Application.isPlaying){
             // In edit mode the object is left active so it can still be edited.
