@@ -247,7 +247,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_accel.name = "AccelInput";
 					mobileControls[mobileControlSelected].gt_accel.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_accel.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_accel.texture = mobileControls[mobileControlSelected].accelIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_accel.texture = mobileControls[mobileControlSelected].accelIcon;
 					mobileControls[mobileControlSelected].gt_accel.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].accelSize.x, mobileControls[mobileControlSelected].accelSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].accelPos.x), 0, 1f - mobileControls[mobileControlSelected].accelSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].accelPos.y), 0 ,1f - mobileControls[mobileControlSelected].accelSize.y/Screen.height);
@@ -258,7 +258,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_brake.name = "BrakeInput";
 					mobileControls[mobileControlSelected].gt_brake.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_brake.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_brake.texture = mobileControls[mobileControlSelected].brakeIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_brake.texture = mobileControls[mobileControlSelected].brakeIcon;
 					mobileControls[mobileControlSelected].gt_brake.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].brakeSize.x, mobileControls[mobileControlSelected].brakeSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].brakePos.x), 0, 1f - mobileControls[mobileControlSelected].brakeSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].brakePos.y), 0 ,1f - mobileControls[mobileControlSelected].brakeSize.y/Screen.height);
@@ -269,7 +269,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_clutch.name = "ClutchInput";
 					mobileControls[mobileControlSelected].gt_clutch.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_clutch.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_clutch.texture = mobileControls[mobileControlSelected].clutchIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_clutch.texture = mobileControls[mobileControlSelected].clutchIcon;
 					mobileControls[mobileControlSelected].gt_clutch.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].clutchSize.x, mobileControls[mobileControlSelected].clutchSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].clutchPos.x), 0, 1f - mobileControls[mobileControlSelected].clutchSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].clutchPos.y), 0 ,1f - mobileControls[mobileControlSelected].clutchSize.y/Screen.height);
@@ -280,7 +280,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_handBrake.name = "HandBrakeInput";
 					mobileControls[mobileControlSelected].gt_handBrake.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_handBrake.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_handBrake.texture = mobileControls[mobileControlSelected].handBrakeIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_handBrake.texture = mobileControls[mobileControlSelected].handBrakeIcon;
 					mobileControls[mobileControlSelected].gt_handBrake.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].handBrakeSize.x, mobileControls[mobileControlSelected].handBrakeSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].handBrakePos.x), 0, 1f - mobileControls[mobileControlSelected].handBrakeSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].handBrakePos.y), 0 ,1f - mobileControls[mobileControlSelected].handBrakeSize.y/Screen.height);
@@ -292,7 +292,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 						mobileControls[mobileControlSelected].gt_lbuttonSteering.name = "SteerLeftInput";
 						mobileControls[mobileControlSelected].gt_lbuttonSteering.transform.parent = buttonCollection.transform;
 						mobileControls[mobileControlSelected].gt_lbuttonSteering.transform.localScale = localScale;
-						mobileControls[mobileControlSelected].gt_lbuttonSteering.texture = mobileControls[mobileControlSelected].lbuttonSteering as Texture2D;
+						mobileControls[mobileControlSelected].gt_lbuttonSteering.texture = mobileControls[mobileControlSelected].lbuttonSteering;
 						mobileControls[mobileControlSelected].gt_lbuttonSteering.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].lbuttonSteeringSize.x, mobileControls[mobileControlSelected].lbuttonSteeringSize.y);
 						currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].lbuttonSteeringPos.x), 0, 1f - mobileControls[mobileControlSelected].lbuttonSteeringSize.x/Screen.width);
     					currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].lbuttonSteeringPos.y), 0 ,1f - mobileControls[mobileControlSelected].lbuttonSteeringSize.y/Screen.height);
@@ -305,7 +305,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 						mobileControls[mobileControlSelected].gt_rbuttonSteering.name = "SteerRightInput";
 						mobileControls[mobileControlSelected].gt_rbuttonSteering.transform.parent = buttonCollection.transform;
 						mobileControls[mobileControlSelected].gt_rbuttonSteering.transform.localScale = localScale;
-						mobileControls[mobileControlSelected].gt_rbuttonSteering.texture = mobileControls[mobileControlSelected].rbuttonSteering as Texture2D;
+						mobileControls[mobileControlSelected].gt_rbuttonSteering.texture = mobileControls[mobileControlSelected].rbuttonSteering;
 						mobileControls[mobileControlSelected].gt_rbuttonSteering.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].rbuttonSteeringSize.x, mobileControls[mobileControlSelected].rbuttonSteeringSize.y);
 						currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].rbuttonSteeringPos.x), 0, 1f - mobileControls[mobileControlSelected].rbuttonSteeringSize.x/Screen.width);
     					currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].rbuttonSteeringPos.y), 0 ,1f - mobileControls[mobileControlSelected].rbuttonSteeringSize.y/Screen.height);
@@ -317,7 +317,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_nitro.name = "NitroInput";
 					mobileControls[mobileControlSelected].gt_nitro.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_nitro.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_nitro.texture = mobileControls[mobileControlSelected].nitroIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_nitro.texture = mobileControls[mobileControlSelected].nitroIcon;
 					mobileControls[mobileControlSelected].gt_nitro.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].nitroSize.x, mobileControls[mobileControlSelected].nitroSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].nitroPos.x), 0, 1f - mobileControls[mobileControlSelected].nitroSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].nitroPos.y), 0 ,1f - mobileControls[mobileControlSelected].nitroSize.y/Screen.height);
@@ -328,7 +328,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_shiftDwn.name = "ShiftDownInput";
 					mobileControls[mobileControlSelected].gt_shiftDwn.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_shiftDwn.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_shiftDwn.texture = mobileControls[mobileControlSelected].shiftDwnIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_shiftDwn.texture = mobileControls[mobileControlSelected].shiftDwnIcon;
 					mobileControls[mobileControlSelected].gt_shiftDwn.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].shiftDownSize.x, mobileControls[mobileControlSelected].shiftDownSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].shiftDownPos.x), 0, 1f - mobileControls[mobileControlSelected].shiftDownSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].shiftDownPos.y), 0 ,1f - mobileControls[mobileControlSelected].shiftDownSize.y/Screen.height);
@@ -339,7 +339,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 					mobileControls[mobileControlSelected].gt_shiftUp.name = "ShiftUpInput";
 					mobileControls[mobileControlSelected].gt_shiftUp.transform.parent = buttonCollection.transform;
 					mobileControls[mobileControlSelected].gt_shiftUp.transform.localScale = localScale;
-					mobileControls[mobileControlSelected].gt_shiftUp.texture = mobileControls[mobileControlSelected].shiftUpIcon as Texture2D;
+					mobileControls[mobileControlSelected].gt_shiftUp.texture = mobileControls[mobileControlSelected].shiftUpIcon;
 					mobileControls[mobileControlSelected].gt_shiftUp.pixelInset = new Rect(0, 0, mobileControls[mobileControlSelected].shiftUpSize.x, mobileControls[mobileControlSelected].shiftUpSize.y);
 					currentPos.x = Mathf.Clamp((mobileControls[mobileControlSelected].shiftUpPos.x), 0, 1f - mobileControls[mobileControlSelected].shiftUpSize.x/Screen.width);
     				currentPos.y = Mathf.Clamp((1f - mobileControls[mobileControlSelected].shiftUpPos.y), 0 ,1f - mobileControls[mobileControlSelected].shiftUpSize.y/Screen.height);
@@ -428,17 +428,16 @@ public class IRDSPlayerControls : MonoBehaviour {
 			Vector3 velocity = rigidbody.velocity * (1/mag);
 			// Slip angle between heading and travel direction. The Clamp keeps Asin in its [-1,1]
 			// domain when float error pushes the cross product past 1.
-			float danYawAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
+			float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
 			// Slip angle as a fraction of maxAngleForGrip. For example, 0.1 rad of slip with a 10
 			// degree limit (about 0.1745 rad) gives about 0.57. The steering ramp below uses this
 			// value as a counter-steer target.
-			float targetYawRate = danYawAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
+			float targetYawRate = slipAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
 			// Below 1 m/s the velocity direction is noise, and at 0 speed the unit vector above
 			// has no defined direction. A zero target stops the correction from reacting to it.
 			if(mag < 1)
 				targetYawRate = 0;
-			float steerInput = 0;
-			steerInput = Input.GetAxis(steeringAxis);
+			float steerInput = Input.GetAxis(steeringAxis);
 			// Moving toward a lower value. If steerWanted is currently positive, the wheel is
 			// returning toward centre, so the release time applies. Otherwise it is turning
 			// further left, and the steer time applies. Both times grow with speed.
@@ -632,12 +631,11 @@ public class IRDSPlayerControls : MonoBehaviour {
 	/// before Update runs.
 	/// </summary>
 	void CarControllerDigitalInputs(){
-		Vector3 forward;
-		forward = playerCarTransform.forward;
+		Vector3 forward = playerCarTransform.forward;
 		float mag = rigidbody.velocity.magnitude;
 		Vector3 velocity = rigidbody.velocity * (1/mag);
-		float danYawAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
-		float targetYawRate = danYawAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
+		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
+		float targetYawRate = slipAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
 		if(mag < 1)
 			targetYawRate = 0;
 		float steerInput = 0;
@@ -675,8 +673,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		bool brake = Input.GetKey(brakesKey);
 		bool clutch = Input.GetKey(clutchKey);
 		if(!overrideNitroInput){
-			bool nitroInput = Input.GetKey(nitroKey);
-			if(nitroInput){
+			if(Input.GetKey(nitroKey)){
 					IRcci.activateNitro = true;
 			}else{
 					IRcci.activateNitro = false;
@@ -689,8 +686,7 @@ public class IRDSPlayerControls : MonoBehaviour {
 		}
 		if(IRdt != null){
 			if(IRdt.automatic){
-				// The `gear == 2` test is already covered by `gear >= 1`.
-				if(IRdt.gear >= 1 || IRdt.gear == 2){
+				if(IRdt.gear >= 1){
 					if(Input.GetKey(brakesKey) && IRcci.GetCarSpeed() < 1){
 						IRdt.gearWanted = 0;
 					}
@@ -1144,16 +1140,14 @@ public class IRDSPlayerControls : MonoBehaviour {
 	/// Applies the keyboard steering ramp to a mobile input in the range -1..1. It shares
 	/// cd.steerWanted with the caller.
 	/// </summary>
-	void CarControllerDigitalMobileInputs(float myInput){
-		Vector3 forward;
-		forward = playerCarTransform.forward;
+	void CarControllerDigitalMobileInputs(float steerInput){
+		Vector3 forward = playerCarTransform.forward;
 		float mag = rigidbody.velocity.magnitude;
 		Vector3 velocity = rigidbody.velocity * (1/mag);
-		float danYawAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
-		float targetYawRate = danYawAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
+		float slipAngle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(velocity, forward).y,-1,1));
+		float targetYawRate = slipAngle / (IRcci.maxAngleForGrip * Mathf.Deg2Rad);
 		if(mag < 1)
 			targetYawRate = 0;
-		float steerInput = myInput;
 		if(steerInput < cd.steerWanted){
 			float steerSpeed = 0;
 			if(cd.steerWanted > 0)

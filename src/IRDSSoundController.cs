@@ -500,7 +500,6 @@ public class IRDSSoundController : MonoBehaviour
 	{
 		engineSource.volume = 0;
 		crashSource.volume = 0;
-		engineSource.volume = 0;
 		skidSource.volume = 0;
 		if (turboSource)
 		{
@@ -561,9 +560,7 @@ public class IRDSSoundController : MonoBehaviour
 				{
 					if (audioWithMaterialsIndex.Count != 0) 
 					{
-						WheelHit h = w.GetHit();
-
-						if (h.collider.sharedMaterial != null)
+						if (hit.collider.sharedMaterial != null)
 						{
 							for (int k = 0; k < audioWithMaterialsIndex.Count; k++)
 							{
@@ -870,7 +867,7 @@ public class IRDSSoundController : MonoBehaviour
             {
 				// currentCar is cleared in ResetEvents, so clips with playIfImCurrentCar play only
 				// on frames where something set currentCar again before this ran.
-				if ((extraAudioClips[i].playIfImCurrentCar && currentCar == true) || (!extraAudioClips[i].playIfImCurrentCar))
+				if ((extraAudioClips[i].playIfImCurrentCar && currentCar) || (!extraAudioClips[i].playIfImCurrentCar))
 				{
 					switch (extraAudioClips[i].events[j])
                     {
@@ -1036,7 +1033,7 @@ public class IRDSSoundController : MonoBehaviour
 
 						// For a switch, presses closer together than 0.2 s are ignored, so a held
 						// GetButton does not toggle the sound every frame.
-						if(extraAudioClips[i].isSwitch && raiseSound != false && Time.time - extraAudioClips[i].lastimeButtonPress > 0.2f)
+						if(extraAudioClips[i].isSwitch && raiseSound && Time.time - extraAudioClips[i].lastimeButtonPress > 0.2f)
 						{
 							extraAudioClips[i].lastimeButtonPress = Time.time;
 							if (extraAudioClips[i].source.isPlaying)
@@ -1045,7 +1042,7 @@ public class IRDSSoundController : MonoBehaviour
 							}else{
 								extraAudioClips[i].source.Play();
 							}
-						}else if (!extraAudioClips[i].isSwitch && raiseSound != false){
+						}else if (!extraAudioClips[i].isSwitch && raiseSound){
 							if (!extraAudioClips[i].source.isPlaying && !extraAudioClips[i].playOneShot)
 							{
 								extraAudioClips[i].source.Play();
@@ -1131,10 +1128,7 @@ public class IRDSSoundController : MonoBehaviour
 
 			}else if (!activated)
 			{
-				if(!audioClip.isTimeInterval)
-				{
-					audioClip.source.PlayOneShot(audioClip.audio);
-				}
+				audioClip.source.PlayOneShot(audioClip.audio);
 			}
 		}
 	}
