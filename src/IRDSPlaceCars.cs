@@ -1066,8 +1066,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	/// <summary>
 	/// Fills randomPos1 with one grid slot per car in placement order. Entries 0 to numberOfPlayers
-	/// - 1 belong to the players (main player first), and the AI cars follow. When randomGrid is true the
-	/// slots are drawn at random; otherwise they come from the configured gridPosNumber values.
+	/// - 1 belong to the players (main player first), and the AI cars follow. When randomGrid is true
+	/// the slots are drawn at random; otherwise they come from the configured gridPosNumber values.
 	/// </summary>
 	void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool randomGrid) {
 
@@ -2196,8 +2196,8 @@ public class IRDSPlaceCars : MonoBehaviour
 
 	/// <summary>
 	/// Adds a car created elsewhere, for example over the network, to the manager, to every
-	/// opponent's opponents list, to the statistics and to the camera. It does nothing for null, and the
-	/// Contains checks avoid listing a car twice.
+	/// opponent's opponents list, to the statistics and to the camera. It does nothing for null, and
+	/// the Contains checks avoid listing a car twice.
 	/// </summary>
 	public void RegisterNewCar(IRDSCarControllerAI car, bool isNetworkCar) {
 

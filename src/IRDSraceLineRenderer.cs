@@ -76,8 +76,8 @@ public class IRDSraceLineRenderer : MonoBehaviour {
         foreach (Transform child in racingLinePoints)
         {
 
-            // g indexes the nearestRightLimitPoint and nearestLeftLimitPoint tables; when it runs past
-            // their end it wraps to 1, and entry 0 is never used.
+            // g indexes the nearestRightLimitPoint and nearestLeftLimitPoint tables; when it runs
+            // past their end it wraps to 1, and entry 0 is never used.
             if (g >= IRDSWPManager.nearestRightLimitPoint.Length) g = 1;
 
             if (g != 0)
